@@ -1118,27 +1118,27 @@ namespace BelleRa
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_HaoMaQi:
                     {
-                        m_threadPayQuery = new Thread(new ParameterizedThreadStart(HaoMaQiPayManager.ThreadHaoMaQiPayRefundMethod));
-                        m_threadPayQuery.Start(payRefundInfo);
+                        m_threadPayRefund = new Thread(new ParameterizedThreadStart(HaoMaQiPayManager.ThreadHaoMaQiPayRefundMethod));
+                        m_threadPayRefund.Start(payRefundInfo);
                         bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_HeZiHaoDa:
                     {
-                        m_threadPayQuery = new Thread(new ParameterizedThreadStart(HeZiHaoDaPayManager.ThreadHeZiHaoDaPayRefundMethod));
-                        m_threadPayQuery.Start(payRefundInfo);
+                        m_threadPayRefund = new Thread(new ParameterizedThreadStart(HeZiHaoDaPayManager.ThreadHeZiHaoDaPayRefundMethod));
+                        m_threadPayRefund.Start(payRefundInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_JingDong:
                     {
-                        m_threadPayQuery = new Thread(new ParameterizedThreadStart(JingDongPayManager.ThreadJingDongPayRefundMethod));
-                        m_threadPayQuery.Start(payRefundInfo);
+                        m_threadPayRefund = new Thread(new ParameterizedThreadStart(JingDongPayManager.ThreadJingDongPayRefundMethod));
+                        m_threadPayRefund.Start(payRefundInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_QinHuangDaoBank:
                     {
-                        m_threadPayQuery = new Thread(new ParameterizedThreadStart(QinHuangDaoBankPayManager.ThreadQinHuangDaoBankPayRefundMethod));
-                        m_threadPayQuery.Start(payRefundInfo);
+                        m_threadPayRefund = new Thread(new ParameterizedThreadStart(QinHuangDaoBankPayManager.ThreadQinHuangDaoBankPayRefundMethod));
+                        m_threadPayRefund.Start(payRefundInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_CaiKeDuo:
@@ -1298,21 +1298,21 @@ namespace BelleRa
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_HaoMaQi:
                     {
-                        m_threadPayQuery = new Thread(new ParameterizedThreadStart(HaoMaQiPayManager.ThreadHaoMaQiUserScanQRCodeToPayMethod));
-                        m_threadPayQuery.Start(scanCodePayInfo);
+                        m_threadUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(HaoMaQiPayManager.ThreadHaoMaQiUserScanQRCodeToPayMethod));
+                        m_threadUserScanQRCodeToPay.Start(scanCodePayInfo);
                         bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_HeZiHaoDa:
                     {
-                        m_threadPayQuery = new Thread(new ParameterizedThreadStart(HeZiHaoDaPayManager.ThreadHeZiHaoDaUserScanQRCodeToPayMethod));
-                        m_threadPayQuery.Start(scanCodePayInfo);
+                        m_threadUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(HeZiHaoDaPayManager.ThreadHeZiHaoDaUserScanQRCodeToPayMethod));
+                        m_threadUserScanQRCodeToPay.Start(scanCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_JingDong:
                     {
-                        m_threadPayQuery = new Thread(new ParameterizedThreadStart(JingDongPayManager.ThreadJingDongUserScanQRCodeToPayMethod));
-                        m_threadPayQuery.Start(scanCodePayInfo);
+                        m_threadUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(JingDongPayManager.ThreadJingDongUserScanQRCodeToPayMethod));
+                        m_threadUserScanQRCodeToPay.Start(scanCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_CaiKeDuo:

@@ -8,11 +8,11 @@ namespace BelleRa
     /// </summary>
     class QianFangPaymentAPI
     {
-        private static string ZENRAREN_HTTP_API_PROTOCOL;
+        private static string ZENRAREN_HTTP_API_PROTOCOL = System.Configuration.ConfigurationManager.AppSettings["QianFangPaymentAPI.Protocol"] ?? "https";
 
-        private static string ZENRAREN_HTTP_API_ADDRESS;
+        private static string ZENRAREN_HTTP_API_ADDRESS = System.Configuration.ConfigurationManager.AppSettings["QianFangPaymentAPI.Address"] ?? "openapi.qfpay.example";
 
-        private static string ZENRAREN_HTTP_API_PATH;   //正式路径
+        private static string ZENRAREN_HTTP_API_PATH = System.Configuration.ConfigurationManager.AppSettings["QianFangPaymentAPI.Path"] ?? "trade/v1/payment";   //正式路径
 
         /// <summary>
         /// The organisation code goes out as the "uuid" header on every request, and the key is

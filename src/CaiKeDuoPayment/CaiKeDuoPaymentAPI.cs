@@ -13,9 +13,9 @@ namespace BelleRa.CaiKeDuoPayment
     class CaiKeDuoPaymentAPI
     {
         #region 付款码被扫付款
-        private static string ZENRAREN_HTTP_API_ADDRESS = "cshj.name";//公网服务器API地址
+        private static string ZENRAREN_HTTP_API_ADDRESS = System.Configuration.ConfigurationManager.AppSettings["CaiKeDuoPaymentAPI.Address"] ?? "cshj.name";//公网服务器API地址
 
-        private static string ZENRAREN_HTTP_API_PROTOCOL = "http";
+        private static string ZENRAREN_HTTP_API_PROTOCOL = System.Configuration.ConfigurationManager.AppSettings["CaiKeDuoPaymentAPI.Protocol"] ?? "http";
 
         private static string ZENRAREN_HTTP_API_PATH = "/FintopaySvrPay/";
         /// <summary>

@@ -19,8 +19,8 @@ namespace BelleRa.HeZiHaoDaPayment
     /// </summary>
     class HeZiHaoDaPaymentAPI
     {
-        private static string ZENRAREN_HTTP_API_PROTOCOL = "https";
-        private static string ZENRAREN_HTTP_API_ADDRESS = "pay-api.example";
+        private static string ZENRAREN_HTTP_API_PROTOCOL = System.Configuration.ConfigurationManager.AppSettings["HeZiHaoDaPaymentAPI.Protocol"] ?? "https";
+        private static string ZENRAREN_HTTP_API_ADDRESS = System.Configuration.ConfigurationManager.AppSettings["HeZiHaoDaPaymentAPI.Address"] ?? "pay-api.example";
         private static string ZENRAREN_HTTP_API_PATH = "";
         private static string m_strHDAppID = "";
         private static string m_strHDAppSecret = "";

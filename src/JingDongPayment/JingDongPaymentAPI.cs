@@ -7,7 +7,6 @@ using System.Web;
 using System.Security.Cryptography;
 using System.IO;
 using System.Reflection;
-using BelleRa.CommonPaymentClass;
 using Newtonsoft.Json.Linq;
 
 namespace BelleRa.JingDongPayment
@@ -25,12 +24,12 @@ namespace BelleRa.JingDongPayment
         /// <summary>
         /// TZX京东支付网关HTTP协议类型（支持HTTPS）
         /// </summary>
-        private static string ZENRAREN_HTTP_API_PROTOCOL = "https";
+        private static string ZENRAREN_HTTP_API_PROTOCOL = System.Configuration.ConfigurationManager.AppSettings["JingDongPaymentAPI.Protocol"] ?? "https";
 
         /// <summary>
         /// TZX京东支付网关域名
         /// </summary>
-        private static string ZENRAREN_HTTP_API_ADDRESS = "cloud-payment.example";
+        private static string ZENRAREN_HTTP_API_ADDRESS = System.Configuration.ConfigurationManager.AppSettings["JingDongPaymentAPI.Address"] ?? "cloud-payment.example";
 
         /// <summary>
         /// 京东支付网关接口URL前缀路径
@@ -117,7 +116,7 @@ namespace BelleRa.JingDongPayment
             dicParam.Add("version", "1.0");//版本
             dicParam.Add("merchant_no", merchant_no);//商户编号
             dicParam.Add("terminal_id", terminal_id);//终端编号
-            dicParam.Add("access_token", auth_no);//access_token令牌
+            dicParam.Add("auth_no", auth_no);//用户付款授权码
             dicParam.Add("out_trade_no", out_trade_no);
             // "f2" always gives two decimals, so 12.5 yuan is sent as "12.50" and zero as "0.00".
             dicParam.Add("total_fee", dcTotalFee.ToString("f2"));//订单金额（单位：元）

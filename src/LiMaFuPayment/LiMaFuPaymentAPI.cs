@@ -7,13 +7,11 @@ using System.Data.SqlClient;
 using System.Reflection;
 
 using BelleRa.Model;
-using BelleRa.Entity;
 
 using ZENRARENCommonFunction.Common;
 using ZENRARENCommonFunction.Core;
 using ZENRARENCommonFunction.DataAlgorithm;
 using ZENRARENCommonFunction.Log;
-using ZENRARENCommonFunction.Entity;
 
 
 namespace BelleRa.LiMaFuPayment
@@ -23,8 +21,8 @@ namespace BelleRa.LiMaFuPayment
     /// </summary>
     class LiMaFuPaymentAPI
     {
-        static string ZENRAREN_HTTP_API_PROTOCOL = "https";        //网络传输协议.
-        static string ZENRAREN_HTTP_API_ADDRESS = "pay.example";   //网络传输地址.
+        static string ZENRAREN_HTTP_API_PROTOCOL = System.Configuration.ConfigurationManager.AppSettings["LiMaFuPaymentAPI.Protocol"] ?? "https";        //网络传输协议.
+        static string ZENRAREN_HTTP_API_ADDRESS = System.Configuration.ConfigurationManager.AppSettings["LiMaFuPaymentAPI.Address"] ?? "pay.example";   //网络传输地址.
         static string ZENRAREN_HTTP_API_PATH = "api";              //网络传输路径.
 
         /// <summary>
@@ -323,16 +321,14 @@ namespace BelleRa.LiMaFuPayment
             dic.Add("terminal_id", terminal_id);
             dic.Add("terminal_trace", terminal_trace);
             dic.Add("terminal_time", strSystemTime);
-            // The value sent as out_refund_no comes from the refund_fee parameter, and the
-            // signature uses the same value in the same slot.
-            dic.Add("out_refund_no", refund_fee);
+            dic.Add("refund_fee", refund_fee);
             dic.Add("out_trade_no", out_trade_no);
 
-            // The refund signature starts with the pay-type code under the name service, followed
+            // The refund signature starts with the pay-type code under the name version, followed
             // by the other fields in this order. Both the order and the value placed in each slot
             // must match what is added to the dictionary above.
             object[] obj = { strPayType, merchant_no, terminal_id, terminal_trace, strSystemTime, refund_fee, out_trade_no };
-            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("service={0}&merchant_no={1}&terminal_id={2}&terminal_trace={3}&terminal_time={4}&out_refund_no={5}&out_trade_no={6}", obj) + "&key=" + access_token);
+            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("version={0}&merchant_no={1}&terminal_id={2}&terminal_trace={3}&terminal_time={4}&refund_fee={5}&out_trade_no={6}", obj) + "&key=" + access_token);
 
             dic.Add("sign", sign);
 

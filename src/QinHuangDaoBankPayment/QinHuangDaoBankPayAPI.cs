@@ -15,8 +15,8 @@ namespace BelleRa.QinHuangDaoBankPayment
     /// </summary>
     internal class QinHuangDaoBankPayAPI
     {
-        static string ZENRAREN_HTTP_API_PROTOCOL = "http";
-        static string ZENRAREN_HTTP_API_ADDRESS = "api.paygateway.example";
+        static string ZENRAREN_HTTP_API_PROTOCOL = System.Configuration.ConfigurationManager.AppSettings["QinHuangDaoBankPayAPI.Protocol"] ?? "http";
+        static string ZENRAREN_HTTP_API_ADDRESS = System.Configuration.ConfigurationManager.AppSettings["QinHuangDaoBankPayAPI.Address"] ?? "api.paygateway.example";
         
         static string m_strChannelId = "";
         static string m_strWlkjKey = "";

@@ -7,7 +7,6 @@ using ZENRARENCommonFunction.Common;
 using ZENRARENCommonFunction.Core;
 using ZENRARENCommonFunction.DataAlgorithm;
 using ZENRARENCommonFunction.Log;
-using BelleRa.Global;
 using BelleRa.Model.ZhangYin;
 namespace BelleRa.ZhangYinPayment
 {
@@ -19,12 +18,12 @@ namespace BelleRa.ZhangYinPayment
         /// <summary>
         /// 网络传输协议 http
         /// </summary>
-        private static string ZENRAREN_HTTP_API_PROTOCOL = "http";
+        private static string ZENRAREN_HTTP_API_PROTOCOL = System.Configuration.ConfigurationManager.AppSettings["ZhangYinPaymentAPI.Protocol"] ?? "http";
         
         /// <summary>
         /// 生产环境API地址
         /// </summary>
-        private static string ZENRAREN_HTTP_API_ADDRESS = "api.emasp.com:8080/emasVoice/emapp";
+        private static string ZENRAREN_HTTP_API_ADDRESS = System.Configuration.ConfigurationManager.AppSettings["ZhangYinPaymentAPI.Address"] ?? "api.emasp.com:8080/emasVoice/emapp";
         /// <summary>
         /// 应用编号
         /// </summary>
