@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using System.Threading;
+using BelleRa.Example;
+using BelleRa.Model;
+using BelleRa.Model.AnHuiNongJin;
+using BelleRa.Model.ShouQianBa;
+using Xunit;
+
+namespace BelleRa.Tests
+{
+    /// <summary>
+    /// The rules and error paths the jobs rest on.
+    /// </summary>
+    [Collection("stand-in")]
+    public class PaymentRuleTests
+    {
+        [Fact]
+        public void EmptyOrRefusedActivationAndCheckInReportNull()
+        {
+            AssertReportsNull<SQBTerminalInfo>(done => OnlinePaymentManager.ShouQianBaPayActivate("SQB-VENDOR-01", "sqb-vendor-key-01", "SQB-APP-01", "", "POS-01", r => done(r)));
+            AssertReportsNull<SQBTerminalInfo>(done => OnlinePaymentManager.ShouQianBaPayCheckIn("T1", "", r => done(r)));
+            AssertReportsNull<AHNongJinTerminalInfo>(done => OnlinePaymentManager.AnHuiNongJinPayCheckIn("AH1001", "AHT0001", "", r => done(r)));
+            AssertReportsNull<SQBTerminalInfo>(done => OnlinePaymentManager.YiXinPayActivate("yx-vendor-key-01", "", "YX-ACT-0003", "POS-01", r => done(r)));
+
+            AssertReportsNull<SQBTerminalInfo>(done => OnlinePaymentManager.ShouQianBaPayActivate("SQB-VENDOR-01", "sqb-vendor-key-01", "SQB-APP-01", "SQB-ACT-9999", "POS-01", r => done(r)));
+            AssertReportsNull<SQBTerminalInfo>(done => OnlinePaymentManager.ShouQianBaPayCheckIn("T1", "wrong", r => done(r)));
+            AssertReportsNull<AHNongJinTerminalInfo>(done => OnlinePaymentManager.AnHuiNongJinPayCheckIn("AH1001", "AHT0001", "wrong", r => done(r)));
+            AssertReportsNull<SQBTerminalInfo>(done => OnlinePaymentManager.YiXinPayActivate("wrong", "YX-APP-01", "YX-ACT-0003", "POS-01", r => done(r)));
+        }
+
+        private static void AssertReportsNull<T>(System.Action<System.Action<T>> start) where T : class
+        {
+            List<T> reported = new List<T>();
+            Program.Wait<T>(done => start(r => { reported.Add(r); done(r); }), 30);
+            Assert.Equal(new T[] { null }, reported);
+        }
+
+        [Fact]
+        public void ASingleThreadPaymentIsRefusedWhileOneIsRunning()
+        {
+            string[] a = StandIn.Account(ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei);
+            string first = StandIn.Trace(), second = StandIn.Trace();
+            List<PaymentResultInfo> results = new List<PaymentResultInfo>();
+
+            OnlinePaymentManager.BarCodePay(a[0], a[1], a[2], first, "134567890123456789", "1000.00", r => results.Add(r));
+            OnlinePaymentManager.BarCodePay(a[0], a[1], a[2], second, "134567890123456789", "1.00", r => results.Add(r));
+            Thread.Sleep(5000);
+            PaymentResultInfo query = Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(a[0], a[1], a[2], second, "", r => done(r)), 30);
+
+            Assert.Equal(new[] { first }, results.ConvertAll(r => r.m_terminal_trace));
+            Assert.False(query.m_isSuccess);
+            Assert.Equal("order not found", query.m_result_msg);
+        }
+
+        [Theory]
+        [MemberData(nameof(StandIn.AllPlatforms), MemberType = typeof(StandIn))]
+        public void APaymentWaitingForThePasswordIsPolledToSuccess(ZENRARENPaymentPlatformEnum platform)
+        {
+            PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), "281234567890123456", "1000.00");
+
+            Assert.True(paid.m_isSuccess, paid.m_result_msg);
+            Assert.Equal("1000.00", paid.m_total_fee);
+            Assert.Equal(PayType.PayType_Alipay, paid.m_pay_type);
+        }
+
+        [Theory]
+        [InlineData(ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei, "SB1001", "wrong", "wrong signature")]
+        [InlineData(ZENRARENPaymentPlatformEnum.ZENRARENPay_HaoMaQi, "HMQ9999", "hmq-token-01", "unknown merchant")]
+        [InlineData(ZENRARENPaymentPlatformEnum.ZENRARENPay_ZhangYin, "ZY1001", "wrong", "wrong signature")]
+        public void AWrongKeyOrAnUnknownMerchantFails(ZENRARENPaymentPlatformEnum platform, string merchant, string token, string message)
+        {
+            PaymentResultInfo result = StandIn.BarCodePay(platform, StandIn.Trace(), "134567890123456789", "1.00", account: new[] { merchant, "T01", token });
+
+            Assert.False(result.m_isSuccess);
+            Assert.Equal(ZENRARENPaymentErrorCode.ZENRARENPayErrorCode_Success, result.m_errorCode);
+            Assert.Equal(message, result.m_result_msg);
+        }
+
+        [Theory]
+        [InlineData("12345")]
+        [InlineData("13456789012345678A")]
+        public void AnInvalidPaymentCodeFails(string authNo)
+        {
+            PaymentResultInfo result = StandIn.BarCodePay(ZENRARENPaymentPlatformEnum.ZENRARENPay_LaKaLa, StandIn.Trace(), authNo, "1.00");
+
+            Assert.False(result.m_isSuccess);
+            Assert.Equal("invalid payment code", result.m_result_msg);
+        }
+
+        /// <summary>The setters of these platforms ignore an incomplete set of values.</summary>
+        public static IEnumerable<object[]> IncompleteCredentials
+        {
+            get
+            {
+                return new[]
+                {
+                    new object[] { ZENRARENPaymentPlatformEnum.ZENRARENPay_QianFang, (System.Action)(() => OnlinePaymentManager.SetQianFangParameter("QFCODE01", "", "QF1001")) },
+                    new object[] { ZENRARENPaymentPlatformEnum.ZENRARENPay_HeZiHaoDa, (System.Action)(() => OnlinePaymentManager.SetHeZiHaoDaParameter("", "wrong")) },
+                    new object[] { ZENRARENPaymentPlatformEnum.ZENRARENPay_JingDong, (System.Action)(() => OnlinePaymentManager.SetJingDongParameter("wrong", "")) },
+                    new object[] { ZENRARENPaymentPlatformEnum.ZENRARENPay_QinHuangDaoBank, (System.Action)(() => OnlinePaymentManager.SetQinHuangDaoBankPayParameter("QHD-CH-01", "wrong", "")) },
+                };
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(IncompleteCredentials))]
+        public void AnIncompleteSetOfCredentialsKeepsTheEarlierOnes(ZENRARENPaymentPlatformEnum platform, System.Action setIncomplete)
+        {
+            string[] a = StandIn.Account(platform);
+            setIncomplete();
+
+            Assert.True(StandIn.BarCodePay(platform, StandIn.Trace(), "134567890123456789", "1.00", account: a).m_isSuccess);
+        }
+    }
+}
