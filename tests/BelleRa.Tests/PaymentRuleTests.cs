@@ -54,6 +54,24 @@ namespace BelleRa.Tests
 
         [Theory]
         [MemberData(nameof(StandIn.AllPlatforms), MemberType = typeof(StandIn))]
+        public void AQueryIsNotRefusedWhileARefundRuns(ZENRARENPaymentPlatformEnum platform)
+        {
+            string[] a = StandIn.Account(platform);
+            PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), "134567890123456789", "2.00", account: a);
+            string refundTrace = StandIn.Trace();
+
+            PaymentResultInfo refunded = Program.Wait<PaymentResultInfo>(refundDone =>
+            {
+                OnlinePaymentManager.PayRefund(paid.m_pay_type, a[0], a[1], a[2], refundTrace, "2.00", paid.m_out_trade_no, r => refundDone(r), platform, refundTrace);
+                Assert.NotNull(Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(a[0], a[1], a[2], paid.m_terminal_trace, paid.m_out_trade_no,
+                    r => done(r), false, platform), 10));
+            }, 30);
+
+            Assert.True(refunded.m_isSuccess, refunded.m_result_msg);
+        }
+
+        [Theory]
+        [MemberData(nameof(StandIn.AllPlatforms), MemberType = typeof(StandIn))]
         public void APaymentWaitingForThePasswordIsPolledToSuccess(ZENRARENPaymentPlatformEnum platform)
         {
             PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), "281234567890123456", "1000.00");
