@@ -39,6 +39,14 @@ namespace BelleRa
         }
 
         /// <summary>
+        /// 用调用方的access_token签名的支付平台统一接口
+        /// </summary>
+        public static PaymentServiceCall For(string name)
+        {
+            return (op, fields, access_token) => PayUnifiedIn(name, op, fields, access_token);
+        }
+
+        /// <summary>
         /// 调用统一接口，没有可用应答时返回respcd为9999、returnmsg为原始应答
         /// </summary>
         public static Dictionary<string, string> PayUnifiedIn(string name, string op, Dictionary<string, string> fields, string key)

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using BelleRa.Model;
 
 namespace BelleRa.HaoMaQiPayment
@@ -11,10 +10,7 @@ namespace BelleRa.HaoMaQiPayment
         /// <summary>
         /// 好码齐支付统一接口，用终端访问密钥签名
         /// </summary>
-        static Dictionary<string, string> HaoMaQiPayUnifiedIn(string op, Dictionary<string, string> fields, string access_token)
-        {
-            return ZENRARENPaymentServiceAPI.PayUnifiedIn("haomaqi", op, fields, access_token);
-        }
+        static readonly PaymentServiceCall HaoMaQiPayUnifiedIn = ZENRARENPaymentServiceAPI.For("haomaqi");
 
         /// <summary>
         /// 好码齐支付条码支付线程方法

@@ -17,10 +17,7 @@ namespace BelleRa.SaoBeiPayment
         /// <summary>
         /// 扫呗统一接口，用访问密钥签名
         /// </summary>
-        static Dictionary<string, string> SaoBeiPayUnifiedIn(string op, Dictionary<string, string> fields, string access_token)
-        {
-            return ZENRARENPaymentServiceAPI.PayUnifiedIn("saobei", op, fields, access_token);
-        }
+        static readonly PaymentServiceCall SaoBeiPayUnifiedIn = ZENRARENPaymentServiceAPI.For("saobei");
 
         /// <summary>
         /// 扫呗条码支付线程方法

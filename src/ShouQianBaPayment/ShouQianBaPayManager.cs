@@ -17,10 +17,7 @@ namespace BelleRa.ShouQianBaPayment
         /// <summary>
         /// 收钱吧统一接口，用终端密钥（激活时为服务商key）签名
         /// </summary>
-        static Dictionary<string, string> ShouQianBaPayUnifiedIn(string op, Dictionary<string, string> fields, string access_token)
-        {
-            return ZENRARENPaymentServiceAPI.PayUnifiedIn("shouqianba", op, fields, access_token);
-        }
+        static readonly PaymentServiceCall ShouQianBaPayUnifiedIn = ZENRARENPaymentServiceAPI.For("shouqianba");
 
         /// <summary>
         /// 读收钱吧的应答，pay_type为收钱吧的支付方式代码

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using BelleRa.Model;
 
 namespace BelleRa.XingYiFuPayment
@@ -11,10 +10,7 @@ namespace BelleRa.XingYiFuPayment
         /// <summary>
         /// 星驿付支付统一接口，用终端访问密钥签名
         /// </summary>
-        static Dictionary<string, string> XingYiFuPayUnifiedIn(string op, Dictionary<string, string> fields, string access_token)
-        {
-            return ZENRARENPaymentServiceAPI.PayUnifiedIn("xingyifu", op, fields, access_token);
-        }
+        static readonly PaymentServiceCall XingYiFuPayUnifiedIn = ZENRARENPaymentServiceAPI.For("xingyifu");
 
         /// <summary>
         /// 星驿付支付条码支付线程方法
