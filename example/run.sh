@@ -3,7 +3,7 @@
 # with the given arguments (platform, payment code, amount in yuan, [activation code]), stops the stand-in.
 set -eu
 cd "$(dirname "$0")/.."
-dotnet build BelleRa.sln -v quiet -nologo >/dev/null
+dotnet build BelleRa.sln -v quiet -nologo -clp:ErrorsOnly
 mono stubs/PaymentGatewayStandIn/bin/Debug/net48/PaymentGatewayStandIn.exe 18080 &
 standin=$!
 trap 'kill $standin' EXIT

@@ -34,7 +34,7 @@ namespace PaymentGatewayStandIn
     {
         /// <summary>Path after the gateway's prefix, e.g. "/v1/qhd/mapp/query".</summary>
         public string Path;
-        public string Method, Body, Host, Query;
+        public string Body, Host, Query;
         public WebHeaderCollection Headers = new WebHeaderCollection();
         public string Header(string name) { return Headers[name] ?? ""; }
     }
@@ -119,7 +119,6 @@ namespace PaymentGatewayStandIn
                 string gateway = slash < 0 ? path.Substring(1) : path.Substring(1, slash - 1);
                 GatewayRequest request = new GatewayRequest();
                 request.Path = slash < 0 ? "" : path.Substring(slash);
-                request.Method = context.Request.HttpMethod;
                 request.Host = context.Request.Headers["Host"];
                 request.Query = context.Request.Url.Query.TrimStart('?');
                 request.Headers.Add(context.Request.Headers);
