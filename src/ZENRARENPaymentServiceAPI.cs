@@ -15,7 +15,7 @@ namespace BelleRa
     /// </summary>
     class ZENRARENPaymentServiceAPI
     {
-        private static string ZENRAREN_HTTP_API_PROTOCOL = ConfigurationManager.AppSettings["ZENRARENPaymentService.Protocol"] ?? "http";
+        private static string ZENRAREN_HTTP_API_PROTOCOL = ConfigurationManager.AppSettings["ZENRARENPaymentService.Protocol"] ?? "https";
         private static string ZENRAREN_HTTP_API_ADDRESS = ConfigurationManager.AppSettings["ZENRARENPaymentService.Address"] ?? "paycallback.example";
         private static string ZENRAREN_HTTP_API_PATH = "ZENRARENPaymentService/APIEntry/v1.0";
 

@@ -6,7 +6,7 @@ namespace BelleRa.AnHuiNongJinPay
     class AHNongJinPaymentAPI
     {
         //初始化
-        private static string ZENRAREN_HTTP_API_PROTOCOL = System.Configuration.ConfigurationManager.AppSettings["ZENRARENPaymentService.Protocol"] ?? "http";
+        private static string ZENRAREN_HTTP_API_PROTOCOL = System.Configuration.ConfigurationManager.AppSettings["ZENRARENPaymentService.Protocol"] ?? "https";
         private static string ZENRAREN_HTTP_API_ADDRESS = System.Configuration.ConfigurationManager.AppSettings["ZENRARENPaymentService.Address"] ?? "paycallback.example";
         private static string ZENRAREN_HTTP_API_PATH = "ZENRARENPaymentService/APIEntry";
 
