@@ -48,7 +48,7 @@ namespace BelleRa
             {
                 cancel(result);
             }
-            delegateOnlinePaymentBarCodePayResult?.Invoke(result);
+            info.m_delegateBarCodePayResult?.Invoke(result);
         }
 
         /// <summary>
@@ -128,7 +128,8 @@ namespace BelleRa
         }
 
         /// <summary>
-        /// 读支付平台的应答：返回码、返回信息，有值时读订单号、金额（分）、二维码
+        /// 读支付平台的应答：返回码、返回信息，有值时读订单号、金额（分）、二维码；
+        /// 没有返回码（请求失败或应答无法读取）时结果未知，记为超时
         /// </summary>
         /// <returns>顾客还在支付（退款还在处理）返回true</returns>
         internal static bool ReadReply(PaymentResultInfo result, string code, string msg, string out_trade_no, string total_fee, string qr_code,
@@ -137,6 +138,7 @@ namespace BelleRa
             result.m_result_code = code ?? "";
             result.m_result_msg = msg ?? "";
             result.m_isSuccess = code == successCode;
+            result.m_errorCode = string.IsNullOrEmpty(code) ? ZENRARENPaymentErrorCode.ZENRARENPayErrorCode_Timeout : ZENRARENPaymentErrorCode.ZENRARENPayErrorCode_Success;
             if (!string.IsNullOrEmpty(out_trade_no))
             {
                 result.m_out_trade_no = out_trade_no;

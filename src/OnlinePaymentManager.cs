@@ -306,11 +306,9 @@ namespace BelleRa
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void BarCodePay(string merchant_no, string terminal_id, string access_token, string terminal_trace, string auth_no, string total_fee, OnlinePaymentBarCodePayResultDelegate delegateBarCodePayResult, bool isAlone = false, ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei, string subject = "",string operatorIdAndName="",string storeNum = "",string traceNo = "")
         {
-            // Every entry point stores its callback in a static field before it starts the thread.
-            // A second call of the same kind replaces the callback, so a thread that is still
-            // running reports to the newest caller.
-            delegateOnlinePaymentBarCodePayResult = delegateBarCodePayResult;
-            StartBarCodePayThread(merchant_no, terminal_id, access_token, terminal_trace, auth_no, total_fee, isAlone, platformPay,subject, operatorIdAndName, storeNum, traceNo);
+            // The callback travels with the order to its thread, so a later call, or a stop of the
+            // WAP-code wait, does not take a running payment's result from its caller.
+            StartBarCodePayThread(merchant_no, terminal_id, access_token, terminal_trace, auth_no, total_fee, isAlone, platformPay,subject, operatorIdAndName, storeNum, traceNo, delegateBarCodePayResult);
         }
 
         /// <summary>
@@ -371,8 +369,7 @@ namespace BelleRa
             string storeNum = "",string traceNo = "")
         {
             // The WAP flow reports its final payment through the bar-code result callback, and it
-            // uses the separate QR-code callback as well. Both are static and shared with
-            // BarCodePay.
+            // uses the separate QR-code callback as well. Both are kept in static fields.
             delegateOnlinePaymentBarCodePayResult = delegateBarCodePayResult;
             delegateOnlinePaymentUserScanQRCodePayResult = delegateUserScanQRCodePayResult;
             string strSystemTime = "";
@@ -387,7 +384,10 @@ namespace BelleRa
             }
             // The polling thread is started after the link is built, so the thread and the caller
             // both work from the same terminal_trace and time stamp.
-            StartUserScanQRCodeToPayThread(merchant_no, terminal_id, access_token, terminal_trace, total_fee, strSystemTime, platformPay, userPayType, subject, operatorIdAndName, storeNum, traceNo);
+            if (!StartUserScanQRCodeToPayThread(merchant_no, terminal_id, access_token, terminal_trace, total_fee, strSystemTime, platformPay, userPayType, subject, operatorIdAndName, storeNum, traceNo))
+            {
+                strSQPayQRCodeLink = "";
+            }
             return strSQPayQRCodeLink;
         }
 
@@ -399,9 +399,9 @@ namespace BelleRa
         public static bool StopCurrentUserScanQRCodeToPay()
         {
             bool bIsSuccess = false;
-            // The bar-code result callback is cleared before the thread is aborted. This way, a
-            // result that is already on its way is not delivered to the caller after it has asked
-            // to stop.
+            // The WAP-code payment's result callback is cleared before the thread is aborted. This
+            // way, a result that is already on its way is not delivered to the caller after it has
+            // asked to stop.
             delegateOnlinePaymentBarCodePayResult = null;
             // This returns false when no polling thread exists or it has already finished. It only
             // reports whether an abort took place, not whether a payment was stopped.
@@ -554,7 +554,7 @@ namespace BelleRa
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool StartBarCodePayThread(string merchant_no, string terminal_id, string access_token, 
             string terminal_trace, string auth_no, string total_fee, bool isAlone = false, ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei,
-            string subject = "",string operatorIdAndName = "",string storeNum="",string traceNo = "")
+            string subject = "",string operatorIdAndName = "",string storeNum="",string traceNo = "", OnlinePaymentBarCodePayResultDelegate delegateBarCodePayResult = null)
         {
             // The information is copied into a new PaymentInfo for each call, so each thread
             // receives its own object through Thread.Start. Later calls do not change an order
@@ -574,6 +574,7 @@ namespace BelleRa
             barCodePayInfo.m_terminalIP = GetSystemInfo.GetIPAddress();
             barCodePayInfo.m_storeNum = storeNum;
             barCodePayInfo.m_trace_no = traceNo;
+            barCodePayInfo.m_delegateBarCodePayResult = delegateBarCodePayResult;
             // When isAlone is true, there is no "busy" check and a new thread is started for every
             // call. When it is false, only one bar-code payment tracked in m_threadBarCodePay may
             // run at a time.
@@ -802,80 +803,80 @@ namespace BelleRa
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_HeZiHaoDa:
                     {
-                        Thread threadHeZiHaoDaBarCodePay = new Thread(new ParameterizedThreadStart(HeZiHaoDaPayManager.ThreadHeZiHaoDaBarCodePayMethod));
-                        threadHeZiHaoDaBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(HeZiHaoDaPayManager.ThreadHeZiHaoDaBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_JingDong:
                     {
-                        Thread threadHeZiHaoDaBarCodePay = new Thread(new ParameterizedThreadStart(JingDongPayManager.ThreadJingDongBarCodePayMethod));
-                        threadHeZiHaoDaBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(JingDongPayManager.ThreadJingDongBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_QinHuangDaoBank:
                     {
-                        Thread threadQinHuangDaoBankBarCodePay = new Thread(new ParameterizedThreadStart(QinHuangDaoBankPayManager.ThreadQinHuangDaoBankBarCodePayMethod));
-                        threadQinHuangDaoBankBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(QinHuangDaoBankPayManager.ThreadQinHuangDaoBankBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_CaiKeDuo:
                     {
-                        Thread threadHeZiHaoDaBarCodePay = new Thread(new ParameterizedThreadStart(CaiKeDuoPayment.CaiKeDuoPayManager.ThreadCaiKeDuoBarCodePayMethod));
-                        threadHeZiHaoDaBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(CaiKeDuoPayment.CaiKeDuoPayManager.ThreadCaiKeDuoBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_FuYou:
                     {
-                        Thread threadFuYouBarCodePay = new Thread(new ParameterizedThreadStart(FuYouPayment.FuYouPayManager.ThreadFuYouBarCodePayMethod));
-                        threadFuYouBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(FuYouPayment.FuYouPayManager.ThreadFuYouBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_LiMaFu:
                     {
-                        Thread threadLiMaFuBarCodePay = new Thread(new ParameterizedThreadStart(LiMaFuPayment.LiMaFuPayManager.ThreadLiMaFuBarCodePayMethod));
-                        threadLiMaFuBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(LiMaFuPayment.LiMaFuPayManager.ThreadLiMaFuBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_YiXinZhiFu:
                     {
-                        Thread threadYiXinZhiFuBarCodePay = new Thread(new ParameterizedThreadStart(YiXinZhiFuPayment.YiXinZhiFuPayManager.ThreadYiXinZhiFuBarCodePayMethod));
-                        threadYiXinZhiFuBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(YiXinZhiFuPayment.YiXinZhiFuPayManager.ThreadYiXinZhiFuBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_LaKaLa:
                     {
-                        Thread threadLaKaLaBarCodePay = new Thread(new ParameterizedThreadStart(LaKaLaPayment.LaKaLaPayManager.ThreadLaKaLaBarCodePayMethod));
-                        threadLaKaLaBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(LaKaLaPayment.LaKaLaPayManager.ThreadLaKaLaBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_ZhangYin:
                     {
-                        Thread threadZhangYinBarCodePay = new Thread(new ParameterizedThreadStart(ZhangYinPayment.ZhangYinPayManager.ThreadZhangYinBarCodePayMethod));
-                        threadZhangYinBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(ZhangYinPayment.ZhangYinPayManager.ThreadZhangYinBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_KaiDianBao:
                     {
-                        Thread threadKaiDianBaoBarCodePay = new Thread(new ParameterizedThreadStart(KaiDianBaoPayment.KaiDianBaoPayManager.ThreadKaiDianBaoBarCodePayMethod));
-                        threadKaiDianBaoBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(KaiDianBaoPayment.KaiDianBaoPayManager.ThreadKaiDianBaoBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_YiShengZhiFu:
                     {
-                        Thread threadYiShengZhiFuBarCodePay = new Thread(new ParameterizedThreadStart(YiShengZhiFuPayment.YiShengZhiFuPayManager.ThreadYiShengZhiFuBarCodePayMethod));
-                        threadYiShengZhiFuBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(YiShengZhiFuPayment.YiShengZhiFuPayManager.ThreadYiShengZhiFuBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_XingYiFu:
                     {
-                        Thread threadXingYiFuBarCodePay = new Thread(new ParameterizedThreadStart(XingYiFuPayment.XingYiFuPayManager.ThreadXingYiFuBarCodePayMethod));
-                        threadXingYiFuBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(XingYiFuPayment.XingYiFuPayManager.ThreadXingYiFuBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_WangPuGuanJia:
                     {
-                        Thread threadWangPuGuanJiaBarCodePay = new Thread(new ParameterizedThreadStart(WangPuGuanJiaPayment.WangPuGuanJiaPayManager.ThreadWangPuGuanJiaBarCodePayMethod));
-                        threadWangPuGuanJiaBarCodePay.Start(barCodePayInfo);
+                        m_threadBarCodePay = new Thread(new ParameterizedThreadStart(WangPuGuanJiaPayment.WangPuGuanJiaPayManager.ThreadWangPuGuanJiaBarCodePayMethod));
+                        m_threadBarCodePay.Start(barCodePayInfo);
                     }
                     break;
                 default:
@@ -1127,18 +1128,21 @@ namespace BelleRa
                     {
                         m_threadPayRefund = new Thread(new ParameterizedThreadStart(HeZiHaoDaPayManager.ThreadHeZiHaoDaPayRefundMethod));
                         m_threadPayRefund.Start(payRefundInfo);
+                        bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_JingDong:
                     {
                         m_threadPayRefund = new Thread(new ParameterizedThreadStart(JingDongPayManager.ThreadJingDongPayRefundMethod));
                         m_threadPayRefund.Start(payRefundInfo);
+                        bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_QinHuangDaoBank:
                     {
                         m_threadPayRefund = new Thread(new ParameterizedThreadStart(QinHuangDaoBankPayManager.ThreadQinHuangDaoBankPayRefundMethod));
                         m_threadPayRefund.Start(payRefundInfo);
+                        bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_CaiKeDuo:
@@ -1230,12 +1234,11 @@ namespace BelleRa
             string subject = "", string operatorIdAndName = "", string storeNum = "", string traceNo = "")
         {
             bool bRet = false;
-            // When a WAP-code polling thread is still alive, this returns true, not false, and
-            // starts no new thread. The caller already has a QR link from UserScanQRCodeToPay and
-            // cannot tell this case apart from a fresh start.
+            // When a WAP-code polling thread is still alive, this returns false and starts no new
+            // thread, and UserScanQRCodeToPay then hands out no link for an order nobody polls.
             if (m_threadUserScanQRCodeToPay != null && m_threadUserScanQRCodeToPay.IsAlive)
             {
-                bRet = true;
+                bRet = false;
 				LogHelper.WriteWarningLog(typeof(OnlinePaymentManager), "用户扫商户WAP码支付：您还有其他在线支付操作任务没有完成，请稍后再试", null);
                 return bRet;
             }

@@ -426,16 +426,16 @@ namespace BelleRa
                 string strDebugInfo = string.Format("MerchantsQueryUrl:{0},,uuid:{1},,signature:{2}", mchid, strUrl, postData);
                 ZENRARENCommonFunction.Log.LogHelper.WriteDebugLog(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType, strDebugInfo);
 
-                // This first GET is outside any try, so a transport failure here propagates to the
-                // caller instead of becoming -10001.
-                string strValue = ZENRARENCommonFunction.Core.HttpHelper.GetDataGetHtml(strUrl, header);
+                // A transport failure becomes -10001, with its message in errorInfo.
+                string strValue = "";
                 string errorInfo = "";
                 try
                 {
-                    errorInfo = ZENRARENCommonFunction.Core.HttpHelper.GetDataGetHtml(strUrl, header);
+                    strValue = ZENRARENCommonFunction.Core.HttpHelper.GetDataGetHtml(strUrl, header);
                 }
                 catch (Exception ex)
                 {
+                    errorInfo = ex.Message;
                     ZENRARENCommonFunction.Log.LogHelper.WriteErrorLog(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType, "QianFangQueryMerchants:" + ex.Message, ex);
                 }
 

@@ -34,6 +34,10 @@ namespace BelleRa.Model
         /// </summary>
         public string m_terminal_trace_time = "";
         public PayType m_userPayType = PayType.PayType_WeChat;
+        /// <summary>
+        /// 条码支付结果委托，随订单交给线程
+        /// </summary>
+        public OnlinePaymentBarCodePayResultDelegate m_delegateBarCodePayResult = null;
     }
 
     /// <summary>
@@ -77,7 +81,7 @@ namespace BelleRa.Model
     public class PaymentResultInfo
     {
         /// <summary>
-        /// Success：服务商给出了最终答复；Timeout：等待超时
+        /// Success：服务商给出了最终答复；Timeout：等待超时，或没有得到可读的答复
         /// </summary>
         public ZENRARENPaymentErrorCode m_errorCode = ZENRARENPaymentErrorCode.ZENRARENPayErrorCode_Success;
         /// <summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
 using BelleRa.Example;
 using BelleRa.Model;
@@ -35,21 +36,80 @@ namespace BelleRa.Tests
             Assert.Equal(new T[] { null }, reported);
         }
 
-        [Fact]
-        public void ASingleThreadPaymentIsRefusedWhileOneIsRunning()
+        [Theory]
+        [InlineData(ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei)]
+        [InlineData(ZENRARENPaymentPlatformEnum.ZENRARENPay_LaKaLa)]
+        public void ASingleThreadPaymentIsRefusedWhileOneIsRunning(ZENRARENPaymentPlatformEnum platform)
         {
-            string[] a = StandIn.Account(ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei);
+            string[] a = StandIn.Account(platform);
             string first = StandIn.Trace(), second = StandIn.Trace();
             List<PaymentResultInfo> results = new List<PaymentResultInfo>();
 
-            OnlinePaymentManager.BarCodePay(a[0], a[1], a[2], first, "134567890123456789", "1000.00", r => results.Add(r));
-            OnlinePaymentManager.BarCodePay(a[0], a[1], a[2], second, "134567890123456789", "1.00", r => results.Add(r));
+            OnlinePaymentManager.BarCodePay(a[0], a[1], a[2], first, "134567890123456789", "1000.00", r => results.Add(r), false, platform);
+            OnlinePaymentManager.BarCodePay(a[0], a[1], a[2], second, "134567890123456789", "1.00", r => results.Add(r), false, platform);
             Thread.Sleep(5000);
-            PaymentResultInfo query = Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(a[0], a[1], a[2], second, "", r => done(r)), 30);
+            PaymentResultInfo query = Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(a[0], a[1], a[2], second, "", r => done(r), false, platform), 30);
 
             Assert.Equal(new[] { first }, results.ConvertAll(r => r.m_terminal_trace));
             Assert.False(query.m_isSuccess);
             Assert.Equal("order not found", query.m_result_msg);
+        }
+
+        [Fact]
+        public void ASecondQRCodePaymentGetsNoLinkWhileOneIsWaiting()
+        {
+            string[] a = StandIn.Account(ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei);
+
+            string first = OnlinePaymentManager.UserScanQRCodeToPay(a[0], a[1], a[2], StandIn.Trace(), "3.00", r => { });
+            string second = OnlinePaymentManager.UserScanQRCodeToPay(a[0], a[1], a[2], StandIn.Trace(), "4.00", r => { });
+
+            Assert.True(OnlinePaymentManager.StopCurrentUserScanQRCodeToPay());
+            Assert.NotEmpty(first);
+            Assert.Equal("", second);
+        }
+
+        [Fact]
+        public void ACallThatGetsNoReplyIsReportedAsUnknown()
+        {
+            ZENRARENPaymentPlatformEnum platform = ZENRARENPaymentPlatformEnum.ZENRARENPay_QinHuangDaoBank;
+            string[] a = StandIn.Account(platform);
+            PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), "134567890123456789", "2.00", account: a);
+            StandIn.Account(ZENRARENPaymentPlatformEnum.ZENRARENPay_QianFang);
+
+            PaymentResultInfo unpaid = null, unrefunded = null;
+            MerchantsQueryResultInfo merchant = null;
+            WhileTheGatewayIsDown("BelleRa.QinHuangDaoBankPayment.QinHuangDaoBankPayAPI", () =>
+            {
+                unpaid = StandIn.BarCodePay(platform, StandIn.Trace(), "134567890123456789", "2.00", account: a);
+                string trace = StandIn.Trace();
+                unrefunded = Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayRefund(paid.m_pay_type, a[0], a[1], a[2], trace, "2.00", paid.m_out_trade_no,
+                    r => done(r), platform, trace), 30);
+            });
+            WhileTheGatewayIsDown("BelleRa.QianFangPaymentAPI", () => merchant = Program.Wait<MerchantsQueryResultInfo>(done =>
+                OnlinePaymentManager.QueryMerchants("", StandIn.Trace(), "QF1001", "", r => done(r), ZENRARENPaymentPlatformEnum.ZENRARENPay_QianFang), 30));
+
+            Assert.False(unpaid.m_isSuccess);
+            Assert.Equal(ZENRARENPaymentErrorCode.ZENRARENPayErrorCode_Timeout, unpaid.m_errorCode);
+            Assert.False(unrefunded.m_isSuccess);
+            Assert.Equal(ZENRARENPaymentErrorCode.ZENRARENPayErrorCode_Timeout, unrefunded.m_errorCode);
+            Assert.False(merchant.m_isSuccess);
+            Assert.NotEmpty(merchant.m_result_msg);
+        }
+
+        /// <summary>Points the API class at a port where nothing listens while run runs.</summary>
+        private static void WhileTheGatewayIsDown(string apiClass, System.Action run)
+        {
+            FieldInfo address = typeof(OnlinePaymentManager).Assembly.GetType(apiClass).GetField("ZENRAREN_HTTP_API_ADDRESS", BindingFlags.NonPublic | BindingFlags.Static);
+            object gateway = address.GetValue(null);
+            address.SetValue(null, "127.0.0.1:1");
+            try
+            {
+                run();
+            }
+            finally
+            {
+                address.SetValue(null, gateway);
+            }
         }
 
         [Theory]
