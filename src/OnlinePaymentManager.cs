@@ -132,7 +132,6 @@ namespace BelleRa
         /// <param name="code">钱方支付渠道码</param>
         /// <param name="key">钱方秘钥</param>
         /// <param name="mchid">钱方商户ID</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetQianFangParameter(string code, string key, string mchid)
         {
             // An incomplete set of values is ignored without any message. The earlier QianFang
@@ -155,7 +154,6 @@ namespace BelleRa
         /// </summary>
         /// <param name="appID">合仔豪达APPID</param>
         /// <param name="appSecret">合仔豪达SECRET</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetHeZiHaoDaParameter(string appID, string appSecret)
         {
             // As with the other setters, any empty value makes the call a no-op, and the previous
@@ -174,7 +172,6 @@ namespace BelleRa
         /// </summary>
         /// <param name="key">京东私钥</param>
         /// <param name="terminalKey">京东公钥</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetJingDongParameter(string key, string terminalKey)
         {
             if (string.IsNullOrEmpty(key) || string.IsNullOrEmpty(terminalKey))
@@ -195,7 +192,6 @@ namespace BelleRa
         /// <param name="strChannelId">秦皇岛银行提供的通道ID</param>
         /// <param name="strWlkjKey">提供的key</param>
         /// <param name="strCompanyName">企业名称</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetQinHuangDaoBankPayParameter(string strChannelId, string strWlkjKey, string strCompanyName)
         {
             // When any value is empty, the call returns early and nothing reaches the API, so the
@@ -213,7 +209,6 @@ namespace BelleRa
         /// <param name="strInstitutionId">富友分配的机构号</param>
         /// <param name="strKey">富友分配的md5密钥</param>
         /// <param name="strCompanyName">企业名称</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetFuYouBankPayParameter(string strInstitutionId, string strKey, string strCompanyName)
         {
             // Unlike the setters above, this one and those below pass values through without
@@ -227,7 +222,6 @@ namespace BelleRa
         /// <param name="strInstitutionId">机构号</param>
         /// <param name="strPrivateKey">商户私钥</param>
         /// <param name="strPublicKey">系统公钥</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetSuiXingFuPayParameter(string strInstitutionId, string strPrivateKey, string strPublicKey)
         {
             SuiXingFuPaymentAPI.SetSuiXingFuPayChannelIDAndKey(strInstitutionId, strPrivateKey, strPublicKey);
@@ -237,7 +231,6 @@ namespace BelleRa
         /// 设置翼新支付参数
         /// </summary>
         /// <param name="strCompanyName">企业名称</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetYiXinZhiFuPayParameter(string strCompanyName)
         {
             YiXinZhiFuPayment.YiXinZhiFuPaymentAPI.SetYiXinZhiFuPayOtherInfo(strCompanyName);
@@ -247,7 +240,6 @@ namespace BelleRa
         /// 设置拉卡拉支付参数
         /// </summary>
         /// <param name="strCompanyName">企业名称</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetLaKaLaPayParameter(string strCompanyName)
         {
             LaKaLaPayment.LaKaLaPaymentAPI.SetLaKaLaPayOtherInfo(strCompanyName);
@@ -257,7 +249,6 @@ namespace BelleRa
         /// 设置易生数链参数
         /// </summary>
         /// <param name="strCompanyName">企业名称</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetYiShengZhiFuPayParameter(string strCompanyName, string orgId, string puKey, string prKey)
         {
             // orgId, puKey and prKey are passed as they are. Note that the summary only documents
@@ -271,7 +262,6 @@ namespace BelleRa
         /// <param name="channelCode">渠道编号(开店宝分配)</param>
         /// <param name="puKey">公钥</param>
         /// <param name="prKey">私钥</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetKaiDianBaoPayParameter(string channelCode, string puKey, string prKey)
         {
             KaiDianBaoPayment.KaiDianBaoPaymentAPI.SetKaiDianBaoPayOtherInfo(channelCode, puKey, prKey);
@@ -283,7 +273,6 @@ namespace BelleRa
         /// <param name="organizNo">机构号</param>
         /// <param name="puKey">公钥</param>
         /// <param name="prKey">私钥</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetWangPuGuanJiaPayParameter(string organizNo, string puKey, string prKey)
         {
             WangPuGuanJiaPayment.WangPuGuanJiaPaymentAPI.SetWangPuGuanJiaPayOtherInfo(organizNo, puKey, prKey);
@@ -303,7 +292,6 @@ namespace BelleRa
         /// <param name="delegateBarCodePayResult">条码支付回调函数委托</param>
         /// <param name="isAlone">是否单独创建线程。true为单独创建线程，一个线程不需要线程同步；false为公用同一个线程，服务器交互不安全需要线程同步</param>
         /// <param name="platformPay">支付平台</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void BarCodePay(string merchant_no, string terminal_id, string access_token, string terminal_trace, string auth_no, string total_fee, OnlinePaymentBarCodePayResultDelegate delegateBarCodePayResult, bool isAlone = false, ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei, string subject = "",string operatorIdAndName="",string storeNum = "",string traceNo = "")
         {
             // The callback travels with the order to its thread, so a later call, or a stop of the
@@ -322,7 +310,6 @@ namespace BelleRa
         /// <param name="delegatePayQueryResult">交易状态查询回调函数委托</param>
         /// <param name="isAlone">是否单独创建线程。true为单独创建线程，一个线程不需要线程同步；false为公用同一个线程，服务器交互不安全需要线程同步</param>
         /// <param name="platformPay">支付平台</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void PayQuery(string merchant_no, string terminal_id, string access_token, string terminal_trace, string out_trade_no, OnlinePaymentPayQueryResultDelegate delegatePayQueryResult, bool isAlone = false, ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei, string traceNo = "")
         {
             delegateOnlinePaymentPayQueryResult = delegatePayQueryResult;
@@ -340,7 +327,6 @@ namespace BelleRa
         /// <param name="out_trade_no">扫呗订单号</param>
         /// <param name="delegatePayQueryResult">交易退款回调函数委托</param>
         /// <param name="platformPay">支付平台</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void PayRefund(PayType pay_type, string merchant_no, string terminal_id, string access_token, string terminal_trace, string refund_fee, string out_trade_no, OnlinePaymentPayRefundResultDelegate delegatePayRefundResult, ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei, string refund_request_no = "", string operatorIdAndName = "", string traceNo = "")
         {
             delegateOnlinePaymentPayRefundResult = delegatePayRefundResult;
@@ -358,7 +344,6 @@ namespace BelleRa
         /// <param name="delegateBarCodePayResult">条码支付回调函数委托</param>
         /// <param name="platformPay">支付平台</param>
         /// <param name="userPayType">支付方式</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string UserScanQRCodeToPay(string merchant_no, string terminal_id, string access_token, string terminal_trace, string total_fee,
             OnlinePaymentBarCodePayResultDelegate delegateBarCodePayResult,
             ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei,
@@ -395,7 +380,6 @@ namespace BelleRa
         /// 停止当前的用户扫商户WAP码支付轮询线程
         /// </summary>
         /// <returns>停止是否成功，成功返回true，失败返回false</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool StopCurrentUserScanQRCodeToPay()
         {
             bool bIsSuccess = false;
@@ -427,7 +411,6 @@ namespace BelleRa
         /// <param name="access_token">访问密钥  需要申请</param>
         /// <param name="delegatePayQueryResult">交易状态查询回调函数委托</param>
         /// <param name="platformPay">支付平台</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void QueryMerchants(string inst_no, string trace_no, string merchant_no, string access_token, OnlinePaymentMerchantsQueryResultDelegate delegatePayQueryResult, ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei)
         {
             delegateOnlinePaymentMerchantsQueryResult = delegatePayQueryResult;
@@ -442,7 +425,6 @@ namespace BelleRa
         /// <param name="code">激活码 需要申请</param>
         /// <param name="delegatePayActivateResult">支付宝激活回调函数委托</param>
         ///</summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void ShouQianBaPayActivate(string vendor_sn, string vendor_key, string appid, string code, string device_id, OnlinePaymentShouQianBaPayActivateResultDelegate delegatePayActivateResult)
         {
             delegateOnlinePaymentShouQianBaPayActivateResult = delegatePayActivateResult;
@@ -476,7 +458,6 @@ namespace BelleRa
         /// <param name="terminal_key">终端密钥</param>
         /// <param name="delegatePayActivateResult">收钱吧终端签到回调函数委托</param>
         ///</summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void ShouQianBaPayCheckIn(string terminal_sn, string terminal_key, OnlinePaymentShouQianBaPayCheckInResultDelegate delegatePayCheckInResult)
         {
             delegateOnlinePaymentShouQianBaPayCheckInResult = delegatePayCheckInResult;
@@ -497,7 +478,6 @@ namespace BelleRa
         /// <param name="terminal_key">终端PIN_KEY</param>
         /// <param name="delegatePayActivateResult">安徽农金pos签到回调函数委托</param>
         ///</summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void AnHuiNongJinPayCheckIn(string merchant_no,string terminal_no, string terminal_key, OnlinePaymentAnHuiNongJinPayCheckInResultDelegate delegatePayCheckInResult)
         {
             delegateOnlinePaymentAnHuiNongJinPayCheckInResult = delegatePayCheckInResult;
@@ -519,7 +499,6 @@ namespace BelleRa
         /// <param name="code">授权码</param>
         /// <param name="delegatePayActivateResult">翼新支付服务商激活回调函数委托</param>
         ///</summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void YiXinPayActivate(string vendor_key, string appid, string code, string device_id, OnlinePaymentYiXinZhiFuPayActivateResultDelegate delegatePayActivateResult)
         {
             delegateOnlinePaymentYiXinZhiFuPayActivateResult = delegatePayActivateResult;
@@ -551,7 +530,6 @@ namespace BelleRa
         /// <param name="auth_no">付款条码	23-24开头：支付宝;  25-30开头：微信; 付款码包含字母时需全大写</param>
         /// <param name="total_fee">价格  单位元</param>
         /// <returns>启动线程是否成功，成功返回ture，失败返回false</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool StartBarCodePayThread(string merchant_no, string terminal_id, string access_token, 
             string terminal_trace, string auth_no, string total_fee, bool isAlone = false, ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei,
             string subject = "",string operatorIdAndName = "",string storeNum="",string traceNo = "", OnlinePaymentBarCodePayResultDelegate delegateBarCodePayResult = null)
@@ -594,7 +572,6 @@ namespace BelleRa
         /// </summary>
         /// <param name="barCodePayInfo">条码支付订单信息</param>
         /// <returns>启动线程是否成功，成功返回ture，失败返回false</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool MultiThreadStartBarCodePay(PaymentInfo barCodePayInfo)
         {
             bool bRet = false;
@@ -749,7 +726,6 @@ namespace BelleRa
         /// </summary>
         /// <param name="barCodePayInfo">条码支付订单信息</param>
         /// <returns>启动线程是否成功，成功返回ture，失败返回false</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool SingleThreadStartBarCodePay(PaymentInfo barCodePayInfo)
         {
             // This guard only sees m_threadBarCodePay. A new payment is refused while the tracked
@@ -894,7 +870,6 @@ namespace BelleRa
         /// <param name="out_trade_no">扫呗订单号</param>
         /// <param name="isAlone">是否单独创建线程。true为单独创建线程，一个线程不需要线程同步；false为公用同一个线程，服务器交互不安全需要线程同步</param>
         /// <returns>启动线程是否成功，成功返回ture，失败返回false</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool StartPayQueryThread(string merchant_no, string terminal_id, string access_token, string terminal_trace, string out_trade_no, 
             bool isAlone = false, ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei, string traceNo = "")
         {
@@ -1050,7 +1025,6 @@ namespace BelleRa
         /// <param name="refund_fee">退款价格，需<=订单交易金额，单位元</param>
         /// <param name="out_trade_no">扫呗订单号</param>
         /// <returns>启动线程是否成功，成功返回ture，失败返回false</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool StartPayRefundThread(PayType pay_type, string merchant_no, string terminal_id, string access_token, string terminal_trace, string refund_fee, string out_trade_no, 
             ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei, string refund_request_no = "", string operatorIdAndName = "",string traceNo = "")
         {
@@ -1228,7 +1202,6 @@ namespace BelleRa
         /// <param name="strSystemTime">生成时间</param>
         /// <param name="total_fee">交易金额</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool StartUserScanQRCodeToPayThread(string merchant_no, string terminal_id, string access_token, string terminal_trace, string total_fee, string strSystemTime,
             ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei, PayType userPayType = PayType.PayType_WeChat,
             string subject = "", string operatorIdAndName = "", string storeNum = "", string traceNo = "")
@@ -1401,7 +1374,6 @@ namespace BelleRa
         /// <param name="access_token">访问密钥  需要申请</param>
         /// <param name="platformPay">支付平台</param>
         /// <returns>启动线程是否成功，成功返回ture，失败返回false</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool StartMerchantsQueryThread(string inst_no, string trace_no, string merchant_no, string access_token,
             ZENRARENPaymentPlatformEnum platformPay = ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei)
         {
@@ -1471,7 +1443,6 @@ namespace BelleRa
         /// <param name="appid">应用app_id 需要申请</param>
         /// <param name="code">激活码 需要申请</param>
         /// <returns>启动线程是否成功，成功返回ture，失败返回false</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool StartShouQianBaPayActivateThread(string vendor_sn, string vendor_key, string appid, string code)
         {
             // A second activation while one is running is refused. Note that the static
@@ -1495,7 +1466,6 @@ namespace BelleRa
         /// <param name="terminal_sn">终端号</param>
         /// <param name="terminal_key">终端密钥</param>
         ///</summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool StartShouQianBaPayCheckInThread(string terminal_sn, string terminal_key)
         {
             // A running check-in causes the call to return false without logging, and the callback
@@ -1518,7 +1488,6 @@ namespace BelleRa
         /// <param name="terminal_no">近场支付终端编号</param>
         /// <param name="terminal_key">终端PIN_KEY</param>
         ///</summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool StartAnHuiNongJinPayCheckInThread(string merchant_no, string terminal_no, string terminal_key)
         {
             if (m_threadAnHuiNongJinPayCheckIn != null && m_threadAnHuiNongJinPayCheckIn.IsAlive)
@@ -1543,7 +1512,6 @@ namespace BelleRa
         /// <param name="appid">应用编码 接渠道申请</param>
         /// <param name="code">激活码 需要申请</param>
         /// <returns>启动线程是否成功，成功返回ture，失败返回false</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static bool StartYiXinPayActivateThread(string vendor_key, string appid, string code, string device_id)
         {
             // A second YiXin activation while one is running is refused and logged. The static
@@ -1568,7 +1536,6 @@ namespace BelleRa
         /// </summary>
         /// <param name="auth_code">扫呗条码支付方法</param>
         /// <returns>经测试返回条码类型PayType代码，返回条码类型具体详情，参见BelleRa.PayType</returns>
-         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static PayType getPayType(string auth_code)
         {
             // Any code that is null, shorter than two characters, or has a prefix not listed below

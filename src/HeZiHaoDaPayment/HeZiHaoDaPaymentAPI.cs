@@ -32,8 +32,7 @@ namespace BelleRa.HeZiHaoDaPayment
         /// <summary>
         /// 设置核子的AppID和AppSecret
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] 
- public static void SetHeZiHaoDaAppIDAndSecret(string appID, string appSecret)
+        public static void SetHeZiHaoDaAppIDAndSecret(string appID, string appSecret)
         {
             m_strHDAppID = appID;             //应用ID  需用户输入
             m_strHDAppSecret = appSecret;     //应用密钥 需用户输入
@@ -54,8 +53,7 @@ namespace BelleRa.HeZiHaoDaPayment
         //【返回参数】
         //result_code			业务结果			成功或失败 
         //err_code_des			错误代码描述			错误代码 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]   
- public static Model.HeZiHaoDa.HDBarcodePayReturnInfo HeZiHaoDaBarCodePay(string merchant_no, string terminal_id, string access_token, string out_trade_no, string auth_no, string total_fee)
+        public static Model.HeZiHaoDa.HDBarcodePayReturnInfo HeZiHaoDaBarCodePay(string merchant_no, string terminal_id, string access_token, string out_trade_no, string auth_no, string total_fee)
         {
             string strRequestUrl = string.Format("{0}://{1}{2}/v1/api/mall/bank/paybyqrcode", ZENRAREN_HTTP_API_PROTOCOL, ZENRAREN_HTTP_API_ADDRESS, ZENRAREN_HTTP_API_PATH);
             Model.HeZiHaoDa.HDBarcodePayReturnInfo model = null;
@@ -118,8 +116,7 @@ namespace BelleRa.HeZiHaoDaPayment
         //merchant_no	         商户号	        商户号  
         //terminal_id		   终端号		终端号
         //out_trade_no		        商户订单号		商户订单号 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]   
- public static Model.HeZiHaoDa.HDOrderQueryDataInfo HeZiHaoDaPayQuery(string merchant_no, string terminal_id, string access_token, string out_trade_no)
+        public static Model.HeZiHaoDa.HDOrderQueryDataInfo HeZiHaoDaPayQuery(string merchant_no, string terminal_id, string access_token, string out_trade_no)
         {
             string strRequestUrl = string.Format("{0}://{1}{2}/v1/api/mall/bank/consume/queryorder", ZENRAREN_HTTP_API_PROTOCOL, ZENRAREN_HTTP_API_ADDRESS, ZENRAREN_HTTP_API_PATH);
             Model.HeZiHaoDa.HDOrderQueryDataInfo model = null;
@@ -182,8 +179,7 @@ namespace BelleRa.HeZiHaoDaPayment
         //out_order_no		商户订单号		商户订单号 
         //refund_fee		退款金额		退款金额 单位为分 
         //out_refund_trade_no	退款单号		退款单号 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]   
- public static Model.HeZiHaoDa.HDPayRefundReturnInfo HeZiHaoDaPayRefund(string merchant_no, string terminal_id, string access_token, string out_order_no, string refund_fee, string out_refund_trade_no)
+        public static Model.HeZiHaoDa.HDPayRefundReturnInfo HeZiHaoDaPayRefund(string merchant_no, string terminal_id, string access_token, string out_order_no, string refund_fee, string out_refund_trade_no)
         {
             string strRequestUrl = string.Format("{0}://{1}{2}/v1/api/mall/bank/consume/refund", ZENRAREN_HTTP_API_PROTOCOL, ZENRAREN_HTTP_API_ADDRESS, ZENRAREN_HTTP_API_PATH);
             Model.HeZiHaoDa.HDPayRefundReturnInfo model = null;
@@ -253,8 +249,7 @@ namespace BelleRa.HeZiHaoDaPayment
         //terminal_id		   终端号		终端号
         //terminal_trace	支付申请码		支付申请码
         //total_fee			交易金额		交易金额 单位为分 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]   
- public static Model.HeZiHaoDa.HDUserScanQRCodeReturnInfo HeZiHaoDaUserScanQRCodeToPay(string merchant_no, string terminal_id, string access_token, string terminal_trace, string total_fee)
+        public static Model.HeZiHaoDa.HDUserScanQRCodeReturnInfo HeZiHaoDaUserScanQRCodeToPay(string merchant_no, string terminal_id, string access_token, string terminal_trace, string total_fee)
         {
             string strRequestUrl = string.Format("{0}://{1}{2}/v1/api/mall/bank/pay", ZENRAREN_HTTP_API_PROTOCOL, ZENRAREN_HTTP_API_ADDRESS, ZENRAREN_HTTP_API_PATH);
             Model.HeZiHaoDa.HDUserScanQRCodeReturnInfo model = null;
@@ -316,7 +311,6 @@ namespace BelleRa.HeZiHaoDaPayment
         /// <param name="appID">appID</param>
         /// <param name="appSecret">appSecret</param>
         /// <param name="strRequestJsonStr">请求主体的JSON字符串</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static Dictionary<string, string> HeZiHaoDaPublicParameters(string appID, string appSecret, string strRequestJsonStr)
         {
             Dictionary<string, string> hashtable = new Dictionary<string, string>();
