@@ -633,8 +633,8 @@ namespace BelleRa
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_JingDong:
                     {
-                        Thread threadHeZiHaoDaBarCodePay = new Thread(new ParameterizedThreadStart(JingDongPayManager.ThreadJingDongBarCodePayMethod));
-                        threadHeZiHaoDaBarCodePay.Start(barCodePayInfo);
+                        Thread threadJingDongBarCodePay = new Thread(new ParameterizedThreadStart(JingDongPayManager.ThreadJingDongBarCodePayMethod));
+                        threadJingDongBarCodePay.Start(barCodePayInfo);
                         bRet = true;
                     }
                     break;
@@ -647,8 +647,8 @@ namespace BelleRa
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_CaiKeDuo:
                     {
-                        Thread threadHeZiHaoDaBarCodePay = new Thread(new ParameterizedThreadStart(CaiKeDuoPayment.CaiKeDuoPayManager.ThreadCaiKeDuoBarCodePayMethod));
-                        threadHeZiHaoDaBarCodePay.Start(barCodePayInfo);
+                        Thread threadCaiKeDuoBarCodePay = new Thread(new ParameterizedThreadStart(CaiKeDuoPayment.CaiKeDuoPayManager.ThreadCaiKeDuoBarCodePayMethod));
+                        threadCaiKeDuoBarCodePay.Start(barCodePayInfo);
                         bRet = true;
                     }
                     break;
@@ -953,8 +953,8 @@ namespace BelleRa
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_CaiKeDuo:
                     {
-                        Thread threadHeZiHaoDaPayQuery = new Thread(new ParameterizedThreadStart(CaiKeDuoPayment.CaiKeDuoPayManager.ThreadCaiKeDuoPayQueryMethod));
-                        threadHeZiHaoDaPayQuery.Start(payQueryInfo);
+                        Thread threadCaiKeDuoPayQuery = new Thread(new ParameterizedThreadStart(CaiKeDuoPayment.CaiKeDuoPayManager.ThreadCaiKeDuoPayQueryMethod));
+                        threadCaiKeDuoPayQuery.Start(payQueryInfo);
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_FuYou:
@@ -1121,8 +1121,8 @@ namespace BelleRa
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_CaiKeDuo:
                     {
-                        Thread threadHeZiHaoDaPayRefund = new Thread(new ParameterizedThreadStart(CaiKeDuoPayment.CaiKeDuoPayManager.ThreadCaiKeDuoPayRefundMethod));
-                        threadHeZiHaoDaPayRefund.Start(payRefundInfo);
+                        Thread threadCaiKeDuoPayRefund = new Thread(new ParameterizedThreadStart(CaiKeDuoPayment.CaiKeDuoPayManager.ThreadCaiKeDuoPayRefundMethod));
+                        threadCaiKeDuoPayRefund.Start(payRefundInfo);
                         bRet = true;
                     }
                     break;
@@ -1293,71 +1293,71 @@ namespace BelleRa
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_CaiKeDuo:
                     {
-                        Thread threadCaiKeDuoUserScanQRCodeToPayPayQuery = new Thread(new ParameterizedThreadStart(CaiKeDuoPayment.CaiKeDuoPayManager.ThreadCaiKeDuoUserScanQRCodeToPayMethod));
-                        threadCaiKeDuoUserScanQRCodeToPayPayQuery.Start(scanCodePayInfo);
+                        Thread threadCaiKeDuoUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(CaiKeDuoPayment.CaiKeDuoPayManager.ThreadCaiKeDuoUserScanQRCodeToPayMethod));
+                        threadCaiKeDuoUserScanQRCodeToPay.Start(scanCodePayInfo);
                         bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_FuYou:
                     {
-                        Thread threadFuYouUserScanQRCodeToPayPayQuery = new Thread(new ParameterizedThreadStart(FuYouPayment.FuYouPayManager.ThreadFuYouUserScanQRCodeToPayMethod));
-                        threadFuYouUserScanQRCodeToPayPayQuery.Start(scanCodePayInfo);
+                        Thread threadFuYouUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(FuYouPayment.FuYouPayManager.ThreadFuYouUserScanQRCodeToPayMethod));
+                        threadFuYouUserScanQRCodeToPay.Start(scanCodePayInfo);
                         bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_LiMaFu:
                     {
-                        Thread threadLiMaFuUserScanQRCodeToPayPayQuery = new Thread(new ParameterizedThreadStart(LiMaFuPayment.LiMaFuPayManager.ThreadLiMaFuUserScanQRCodeToPayMethod));
-                        threadLiMaFuUserScanQRCodeToPayPayQuery.Start(scanCodePayInfo);
+                        Thread threadLiMaFuUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(LiMaFuPayment.LiMaFuPayManager.ThreadLiMaFuUserScanQRCodeToPayMethod));
+                        threadLiMaFuUserScanQRCodeToPay.Start(scanCodePayInfo);
                         bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_YiXinZhiFu:
                     {
-                        Thread threadYiXinZhiFuUserScanQRCodeToPayPayQuery = new Thread(new ParameterizedThreadStart(YiXinZhiFuPayment.YiXinZhiFuPayManager.ThreadYiXinZhiFuUserScanQRCodeToPayMethod));
-                        threadYiXinZhiFuUserScanQRCodeToPayPayQuery.Start(scanCodePayInfo);
+                        Thread threadYiXinZhiFuUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(YiXinZhiFuPayment.YiXinZhiFuPayManager.ThreadYiXinZhiFuUserScanQRCodeToPayMethod));
+                        threadYiXinZhiFuUserScanQRCodeToPay.Start(scanCodePayInfo);
                         bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_LaKaLa:
                     {
-                        Thread threadLaKaLaUserScanQRCodeToPayPayQuery = new Thread(new ParameterizedThreadStart(LaKaLaPayment.LaKaLaPayManager.ThreadLaKaLaUserScanQRCodeToPayMethod));
-                        threadLaKaLaUserScanQRCodeToPayPayQuery.Start(scanCodePayInfo);
+                        Thread threadLaKaLaUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(LaKaLaPayment.LaKaLaPayManager.ThreadLaKaLaUserScanQRCodeToPayMethod));
+                        threadLaKaLaUserScanQRCodeToPay.Start(scanCodePayInfo);
                         bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_ZhangYin:
                     {
-                        Thread threadZhangYinUserScanQRCodeToPayPayQuery = new Thread(new ParameterizedThreadStart(ZhangYinPayment.ZhangYinPayManager.ThreadZhangYinUserScanQRCodeToPayMethod));
-                        threadZhangYinUserScanQRCodeToPayPayQuery.Start(scanCodePayInfo);
+                        Thread threadZhangYinUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(ZhangYinPayment.ZhangYinPayManager.ThreadZhangYinUserScanQRCodeToPayMethod));
+                        threadZhangYinUserScanQRCodeToPay.Start(scanCodePayInfo);
                         bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_KaiDianBao:
                     {
-                        Thread threadKaiDianBaoUserScanQRCodeToPayPayQuery = new Thread(new ParameterizedThreadStart(KaiDianBaoPayment.KaiDianBaoPayManager.ThreadKaiDianBaoUserScanQRCodeToPayMethod));
-                        threadKaiDianBaoUserScanQRCodeToPayPayQuery.Start(scanCodePayInfo);
+                        Thread threadKaiDianBaoUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(KaiDianBaoPayment.KaiDianBaoPayManager.ThreadKaiDianBaoUserScanQRCodeToPayMethod));
+                        threadKaiDianBaoUserScanQRCodeToPay.Start(scanCodePayInfo);
                         bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_YiShengZhiFu:
                     {
-                        Thread threadYiShengZhiFuUserScanQRCodeToPayPayQuery = new Thread(new ParameterizedThreadStart(YiShengZhiFuPayment.YiShengZhiFuPayManager.ThreadYiShengZhiFuUserScanQRCodeToPayMethod));
-                        threadYiShengZhiFuUserScanQRCodeToPayPayQuery.Start(scanCodePayInfo);
+                        Thread threadYiShengZhiFuUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(YiShengZhiFuPayment.YiShengZhiFuPayManager.ThreadYiShengZhiFuUserScanQRCodeToPayMethod));
+                        threadYiShengZhiFuUserScanQRCodeToPay.Start(scanCodePayInfo);
                         bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_XingYiFu:
                     {
-                        Thread threadXingYiFuUserScanQRCodeToPayPayQuery = new Thread(new ParameterizedThreadStart(XingYiFuPayment.XingYiFuPayManager.ThreadXingYiFuUserScanQRCodeToPayMethod));
-                        threadXingYiFuUserScanQRCodeToPayPayQuery.Start(scanCodePayInfo);
+                        Thread threadXingYiFuUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(XingYiFuPayment.XingYiFuPayManager.ThreadXingYiFuUserScanQRCodeToPayMethod));
+                        threadXingYiFuUserScanQRCodeToPay.Start(scanCodePayInfo);
                         bRet = true;
                     }
                     break;
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_WangPuGuanJia:
                     {
-                        Thread threadWangPuGuanJiaUserScanQRCodeToPayPayQuery = new Thread(new ParameterizedThreadStart(WangPuGuanJiaPayment.WangPuGuanJiaPayManager.ThreadWangPuGuanJiaUserScanQRCodeToPayMethod));
-                        threadWangPuGuanJiaUserScanQRCodeToPayPayQuery.Start(scanCodePayInfo);
+                        Thread threadWangPuGuanJiaUserScanQRCodeToPay = new Thread(new ParameterizedThreadStart(WangPuGuanJiaPayment.WangPuGuanJiaPayManager.ThreadWangPuGuanJiaUserScanQRCodeToPayMethod));
+                        threadWangPuGuanJiaUserScanQRCodeToPay.Start(scanCodePayInfo);
                         bRet = true;
                     }
                     break;
