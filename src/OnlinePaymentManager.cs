@@ -575,8 +575,7 @@ namespace BelleRa
         static bool MultiThreadStartBarCodePay(PaymentInfo barCodePayInfo)
         {
             bool bRet = false;
-            // An enum value with no case here leaves bRet false and starts no thread. Note that
-            // the result callback is still replaced by BarCodePay.
+            // An enum value with no case here leaves bRet false and starts no thread.
             switch (barCodePayInfo.m_platformPay)
             {
                 case ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei:
