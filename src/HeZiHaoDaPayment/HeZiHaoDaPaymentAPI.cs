@@ -313,25 +313,25 @@ namespace BelleRa.HeZiHaoDaPayment
         /// <param name="strRequestJsonStr">请求主体的JSON字符串</param>
         private static Dictionary<string, string> HeZiHaoDaPublicParameters(string appID, string appSecret, string strRequestJsonStr)
         {
-            Dictionary<string, string> hashtable = new Dictionary<string, string>();
+            Dictionary<string, string> headParams = new Dictionary<string, string>();
 
-            string strSignatureMethod = DateTime.Now.ToString("yyyyMMddHHmmss");
+            string strTimestamp = DateTime.Now.ToString("yyyyMMddHHmmss");
 
-            string dataToSign = strSignatureMethod + appSecret + strRequestJsonStr;
+            string dataToSign = strTimestamp + appSecret + strRequestJsonStr;
 
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-            byte[] byte1 = System.Text.Encoding.UTF8.GetBytes(dataToSign);
-            byte[] b1 = md5.ComputeHash(byte1);
+            byte[] dataBytes = System.Text.Encoding.UTF8.GetBytes(dataToSign);
+            byte[] hashBytes = md5.ComputeHash(dataBytes);
 
-            string strSignature = Convert.ToBase64String(b1);
+            string strSignature = Convert.ToBase64String(hashBytes);
 
-            hashtable.Add("x_hd_merchant", appID);
-            hashtable.Add("x_hd_timestamp", strSignatureMethod);
-            hashtable.Add("x_hd_version", "v1.0");
-            hashtable.Add("x_hd_signature", strSignature);
-            hashtable.Add("x_hd_encrypt", "md5");
+            headParams.Add("x_hd_merchant", appID);
+            headParams.Add("x_hd_timestamp", strTimestamp);
+            headParams.Add("x_hd_version", "v1.0");
+            headParams.Add("x_hd_signature", strSignature);
+            headParams.Add("x_hd_encrypt", "md5");
 
-            return hashtable;
+            return headParams;
         }
     }
 }
