@@ -619,10 +619,10 @@ namespace BelleRa.JingDongPayment
         /// </summary>
         /// <param name="publicKeyPem"></param>
         /// <param name="privateKeyPem"></param>
-        /// <param name="strJSONBarCodePayData"></param>
+        /// <param name="strJSONRequestData"></param>
         /// <param name="strUrl"></param>
         /// <returns></returns>
-        private static Dictionary<string, string> JingDongPublicParameters(string publicKeyPem, string privateKeyPem, string strJSONBarCodePayData, string strUrl)
+        private static Dictionary<string, string> JingDongPublicParameters(string publicKeyPem, string privateKeyPem, string strJSONRequestData, string strUrl)
         {
             Dictionary<string, string> dicReturn = new Dictionary<string, string>();
 
@@ -635,7 +635,7 @@ namespace BelleRa.JingDongPayment
             // must leave out the scheme and host. Re-serializing the body or adding the domain
             // after signing would change the hash. For example, for the barcode call the path is
             // "/zenraren-channel-jdapi-gateway/pay/barcode".
-            string strSign = SHA1(string.Format("{0}{1}{2}{3}", privateKeyPem, strTimestamp, strUrl, strJSONBarCodePayData));
+            string strSign = SHA1(string.Format("{0}{1}{2}{3}", privateKeyPem, strTimestamp, strUrl, strJSONRequestData));
 
             // The public key travels in clear as the access key, while the private key is only
             // ever mixed into the hash.

@@ -394,17 +394,17 @@ namespace BelleRa.QinHuangDaoBankPayment
         /// 处理银行授权公共参数
         /// </summary>
         /// <param name="strWlkjKey"></param>
-        /// <param name="strJSONBarCodePayData"></param>
+        /// <param name="strJSONRequestData"></param>
         /// <param name="strUrl"></param>
         /// <returns></returns>
         private static Dictionary<string, string> QinHuangDaoBankPayPublicParameters(
             string  strWlkjKey,
-            string strJSONBarCodePayData,
+            string strJSONRequestData,
             string  strUrl
             )
         {
             Dictionary<string, string> objDictHead = new Dictionary<string, string>();
-            string strDigest = MessageDigestAlgorithm5.GetMd5_32(strUrl + strWlkjKey + strJSONBarCodePayData).ToLower();
+            string strDigest = MessageDigestAlgorithm5.GetMd5_32(strUrl + strWlkjKey + strJSONRequestData).ToLower();
             objDictHead.Add("wlkj-Digest", strDigest);     // 请求的签名
             return objDictHead;
         }
