@@ -395,10 +395,9 @@ namespace BelleRa.ZhangYinPayment
             foreach (KeyValuePair<string, string> kv in dicSort)
             {
                 string name = kv.Key;
-                object value = kv.Value;
                 if (!string.IsNullOrEmpty(kv.Value))
                 {
-                    paramSrc.Append(name + "=" + (value == null ? null : value.ToString()) + "&");
+                    paramSrc.Append(name + "=" + kv.Value + "&");
                 }
             }
             return paramSrc.ToString().Substring(0, paramSrc.ToString().Length - 1);
