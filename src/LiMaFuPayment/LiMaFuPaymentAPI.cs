@@ -63,12 +63,12 @@ namespace BelleRa.LiMaFuPayment
             dic.Add("auth_no", auth_no);
             dic.Add("total_fee", total_fee);
 
-            object[] obj = { merchant_no, terminal_id, terminal_trace, strSystemTime, auth_no, total_fee };
+            object[] signValues = { merchant_no, terminal_id, terminal_trace, strSystemTime, auth_no, total_fee };
             // The signature covers only these fields, in exactly this order, with the merchant key
             // appended last as "&key=". service, version and sign_type are sent but not signed.
             // Reordering the fields or adding one here without the same change on the gateway side
             // gives a different digest.
-            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("merchant_no={0}&terminal_id={1}&terminal_trace={2}&terminal_time={3}&auth_no={4}&total_fee={5}", obj) + "&key=" + access_token);
+            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("merchant_no={0}&terminal_id={1}&terminal_trace={2}&terminal_time={3}&auth_no={4}&total_fee={5}", signValues) + "&key=" + access_token);
 
             dic.Add("sign", sign);
 
@@ -147,10 +147,10 @@ namespace BelleRa.LiMaFuPayment
             dic.Add("terminal_time", strSystemTime);
             dic.Add("total_fee", total_fee);
 
-            object[] obj = { merchant_no, terminal_id, terminal_trace, strSystemTime, total_fee };
+            object[] signValues = { merchant_no, terminal_id, terminal_trace, strSystemTime, total_fee };
             // The signed subset for this service has no auth_no. It is otherwise the same order as
             // barcode payment.
-            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("merchant_no={0}&terminal_id={1}&terminal_trace={2}&terminal_time={3}&total_fee={4}", obj) + "&key=" + access_token);
+            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("merchant_no={0}&terminal_id={1}&terminal_trace={2}&terminal_time={3}&total_fee={4}", signValues) + "&key=" + access_token);
 
             dic.Add("sign", sign);
 
@@ -225,10 +225,10 @@ namespace BelleRa.LiMaFuPayment
             }
             dic.Add("out_trade_no", out_trade_no);
 
-            object[] obj = { merchant_no, terminal_id, terminal_trace, strSystemTime, out_trade_no };
+            object[] signValues = { merchant_no, terminal_id, terminal_trace, strSystemTime, out_trade_no };
             // The signature ends with out_trade_no after terminal_time. The optional trace fields
             // are left out of it.
-            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("merchant_no={0}&terminal_id={1}&terminal_trace={2}&terminal_time={3}&out_trade_no={4}", obj) + "&key=" + access_token);
+            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("merchant_no={0}&terminal_id={1}&terminal_trace={2}&terminal_time={3}&out_trade_no={4}", signValues) + "&key=" + access_token);
 
             dic.Add("sign", sign);
 
@@ -327,8 +327,8 @@ namespace BelleRa.LiMaFuPayment
             // The refund signature starts with the pay-type code under the name version, followed
             // by the other fields in this order. Both the order and the value placed in each slot
             // must match what is added to the dictionary above.
-            object[] obj = { strPayType, merchant_no, terminal_id, terminal_trace, strSystemTime, refund_fee, out_trade_no };
-            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("version={0}&merchant_no={1}&terminal_id={2}&terminal_trace={3}&terminal_time={4}&refund_fee={5}&out_trade_no={6}", obj) + "&key=" + access_token);
+            object[] signValues = { strPayType, merchant_no, terminal_id, terminal_trace, strSystemTime, refund_fee, out_trade_no };
+            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("version={0}&merchant_no={1}&terminal_id={2}&terminal_trace={3}&terminal_time={4}&refund_fee={5}&out_trade_no={6}", signValues) + "&key=" + access_token);
 
             dic.Add("sign", sign);
 
@@ -399,9 +399,9 @@ namespace BelleRa.LiMaFuPayment
             // the same name and value, so the two must change together.
             dic.Add("out_refund_no", out_trade_no);
 
-            object[] obj = { merchant_no, terminal_id, terminal_trace, strSystemTime, out_trade_no };
+            object[] signValues = { merchant_no, terminal_id, terminal_trace, strSystemTime, out_trade_no };
             // The signed fields for refund query end with out_refund_no after terminal_time.
-            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("merchant_no={0}&terminal_id={1}&terminal_trace={2}&terminal_time={3}&out_refund_no={4}", obj) + "&key=" + access_token);
+            string sign = MessageDigestAlgorithm5.GetMd5_32(string.Format("merchant_no={0}&terminal_id={1}&terminal_trace={2}&terminal_time={3}&out_refund_no={4}", signValues) + "&key=" + access_token);
 
             dic.Add("sign", sign);
 
