@@ -16,8 +16,6 @@ namespace BelleRa.Tests
     [Collection("stand-in")]
     public class PaymentJobTests
     {
-        private const string WeChatCode = "134567890123456789";
-
         public static IEnumerable<object[]> PlatformsSingleAndMultiThread
         {
             get { return StandIn.AllPlatforms.SelectMany(p => new[] { new[] { p[0], false }, new[] { p[0], true } }); }
@@ -39,7 +37,7 @@ namespace BelleRa.Tests
         public void BarCodePayIsPaid(ZENRARENPaymentPlatformEnum platform, bool isAlone)
         {
             string trace = StandIn.Trace();
-            PaymentResultInfo paid = StandIn.BarCodePay(platform, trace, WeChatCode, "12.34", isAlone);
+            PaymentResultInfo paid = StandIn.BarCodePay(platform, trace, StandIn.WeChatCode, "12.34", isAlone);
 
             Assert.True(paid.m_isSuccess, paid.m_result_msg);
             Assert.Equal(ZENRARENPaymentErrorCode.ZENRARENPayErrorCode_Success, paid.m_errorCode);
@@ -54,11 +52,11 @@ namespace BelleRa.Tests
         [MemberData(nameof(StandIn.AllPlatforms), MemberType = typeof(StandIn))]
         public void PayQueryFindsThePaidOrder(ZENRARENPaymentPlatformEnum platform)
         {
-            string[] a = StandIn.Account(platform);
+            string[] account = StandIn.Account(platform);
             string trace = StandIn.Trace();
-            PaymentResultInfo paid = StandIn.BarCodePay(platform, trace, WeChatCode, "8.50", account: a);
+            PaymentResultInfo paid = StandIn.BarCodePay(platform, trace, StandIn.WeChatCode, "8.50", account: account);
 
-            PaymentResultInfo query = Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(a[0], a[1], a[2], trace, paid.m_out_trade_no, r => done(r), false, platform), 30);
+            PaymentResultInfo query = Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(account[0], account[1], account[2], trace, paid.m_out_trade_no, r => done(r), false, platform), 30);
 
             Assert.True(query.m_isSuccess, query.m_result_msg);
             Assert.Equal(paid.m_out_trade_no, query.m_out_trade_no);
@@ -69,13 +67,13 @@ namespace BelleRa.Tests
         [MemberData(nameof(StandIn.AllPlatforms), MemberType = typeof(StandIn))]
         public void PayRefundRefundsAtMostWhatIsLeft(ZENRARENPaymentPlatformEnum platform)
         {
-            string[] a = StandIn.Account(platform);
-            PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), WeChatCode, "20.00", account: a);
+            string[] account = StandIn.Account(platform);
+            PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), StandIn.WeChatCode, "20.00", account: account);
 
             Func<string, PaymentResultInfo> refund = fee =>
             {
                 string trace = StandIn.Trace();
-                return Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayRefund(paid.m_pay_type, a[0], a[1], a[2], trace, fee, paid.m_out_trade_no,
+                return Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayRefund(paid.m_pay_type, account[0], account[1], account[2], trace, fee, paid.m_out_trade_no,
                     r => done(r), platform, trace), 30);
             };
             PaymentResultInfo first = refund("15.00");
@@ -93,12 +91,12 @@ namespace BelleRa.Tests
         [MemberData(nameof(QRCodePlatforms))]
         public void UserScanQRCodeToPayIsPaidWhenTheCustomerOpensTheCode(ZENRARENPaymentPlatformEnum platform)
         {
-            string[] a = StandIn.Account(platform);
+            string[] account = StandIn.Account(platform);
             PaymentResultInfo shown = null;
 
             PaymentResultInfo paid = Program.Wait<PaymentResultInfo>(done =>
             {
-                string link = OnlinePaymentManager.UserScanQRCodeToPay(a[0], a[1], a[2], StandIn.Trace(), "6.60", r => done(r), platform, PayType.PayType_Alipay,
+                string link = OnlinePaymentManager.UserScanQRCodeToPay(account[0], account[1], account[2], StandIn.Trace(), "6.60", r => done(r), platform, PayType.PayType_Alipay,
                     qr => { shown = qr; Program.Open(qr.m_qrcode_url); });
                 if (platform == ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei)
                 {
@@ -115,10 +113,10 @@ namespace BelleRa.Tests
         [MemberData(nameof(StoppablePlatforms))]
         public void StopCurrentUserScanQRCodeToPayEndsTheWait(ZENRARENPaymentPlatformEnum platform)
         {
-            string[] a = StandIn.Account(platform);
+            string[] account = StandIn.Account(platform);
             ManualResetEvent shown = new ManualResetEvent(false);
 
-            OnlinePaymentManager.UserScanQRCodeToPay(a[0], a[1], a[2], StandIn.Trace(), "3.00", r => { }, platform, PayType.PayType_WeChat, qr => shown.Set());
+            OnlinePaymentManager.UserScanQRCodeToPay(account[0], account[1], account[2], StandIn.Trace(), "3.00", r => { }, platform, PayType.PayType_WeChat, qr => shown.Set());
             shown.WaitOne(TimeSpan.FromSeconds(platform == ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei ? 1 : 10));
 
             Assert.True(OnlinePaymentManager.StopCurrentUserScanQRCodeToPay());
@@ -130,10 +128,10 @@ namespace BelleRa.Tests
         [InlineData(ZENRARENPaymentPlatformEnum.ZENRARENPay_QianFang, "QF1001", "钱方测试商户", true)]
         public void QueryMerchantsAnswersTheMerchant(ZENRARENPaymentPlatformEnum platform, string merchant, string name, bool hasUrl)
         {
-            string[] a = StandIn.Account(platform);
+            string[] account = StandIn.Account(platform);
 
             MerchantsQueryResultInfo result = Program.Wait<MerchantsQueryResultInfo>(done =>
-                OnlinePaymentManager.QueryMerchants("SB-INST-01", StandIn.Trace(), a[0], a[2], r => done(r), platform), 30);
+                OnlinePaymentManager.QueryMerchants("SB-INST-01", StandIn.Trace(), account[0], account[2], r => done(r), platform), 30);
 
             Assert.True(result.m_isSuccess, result.m_result_msg);
             Assert.Equal(merchant, result.m_merchant_no);
@@ -152,7 +150,7 @@ namespace BelleRa.Tests
             Assert.NotEmpty(activated.terminal_key);
             Assert.Equal(activated.terminal_sn, checkedIn.terminal_sn);
             Assert.NotEqual(activated.terminal_key, checkedIn.terminal_key);
-            Assert.True(StandIn.BarCodePay(ZENRARENPaymentPlatformEnum.ZENRARENPay_ShouQianBa, StandIn.Trace(), WeChatCode, "1.00",
+            Assert.True(StandIn.BarCodePay(ZENRARENPaymentPlatformEnum.ZENRARENPay_ShouQianBa, StandIn.Trace(), StandIn.WeChatCode, "1.00",
                 account: new[] { "SQB1001", checkedIn.terminal_sn, checkedIn.terminal_key }).m_isSuccess);
         }
 
@@ -164,7 +162,7 @@ namespace BelleRa.Tests
 
             Assert.Equal("AH1001", signedIn.merchant_no);
             Assert.NotEmpty(signedIn.batch_no);
-            Assert.True(StandIn.BarCodePay(ZENRARENPaymentPlatformEnum.ZENRARENPay_AnHuiNongJin, StandIn.Trace(), WeChatCode, "1.00",
+            Assert.True(StandIn.BarCodePay(ZENRARENPaymentPlatformEnum.ZENRARENPay_AnHuiNongJin, StandIn.Trace(), StandIn.WeChatCode, "1.00",
                 account: new[] { "AH1001", "AHT0001", signedIn.work_key }).m_isSuccess);
         }
 
@@ -175,7 +173,7 @@ namespace BelleRa.Tests
             SQBTerminalInfo activated = Program.Wait<SQBTerminalInfo>(done => OnlinePaymentManager.YiXinPayActivate(
                 "yx-vendor-key-01", "YX-APP-01", "YX-ACT-0002", "POS-02", r => done(r)), 30);
 
-            Assert.True(StandIn.BarCodePay(ZENRARENPaymentPlatformEnum.ZENRARENPay_YiXinZhiFu, StandIn.Trace(), WeChatCode, "1.00",
+            Assert.True(StandIn.BarCodePay(ZENRARENPaymentPlatformEnum.ZENRARENPay_YiXinZhiFu, StandIn.Trace(), StandIn.WeChatCode, "1.00",
                 account: new[] { "YX1001", activated.terminal_sn, activated.terminal_key }).m_isSuccess);
         }
 
@@ -203,10 +201,10 @@ namespace BelleRa.Tests
         [MemberData(nameof(WrongCredentials))]
         public void SetParameterDecidesTheCredentialsThePaymentUses(ZENRARENPaymentPlatformEnum platform, Action setWrongCredentials)
         {
-            string[] a = StandIn.Account(platform);
+            string[] account = StandIn.Account(platform);
             setWrongCredentials();
-            PaymentResultInfo refused = StandIn.BarCodePay(platform, StandIn.Trace(), WeChatCode, "1.00", account: a);
-            PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), WeChatCode, "1.00");
+            PaymentResultInfo refused = StandIn.BarCodePay(platform, StandIn.Trace(), StandIn.WeChatCode, "1.00", account: account);
+            PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), StandIn.WeChatCode, "1.00");
 
             Assert.False(refused.m_isSuccess);
             Assert.Contains("wrong", refused.m_result_msg);

@@ -41,14 +41,14 @@ namespace BelleRa.Tests
         [InlineData(ZENRARENPaymentPlatformEnum.ZENRARENPay_LaKaLa)]
         public void ASingleThreadPaymentIsRefusedWhileOneIsRunning(ZENRARENPaymentPlatformEnum platform)
         {
-            string[] a = StandIn.Account(platform);
+            string[] account = StandIn.Account(platform);
             string first = StandIn.Trace(), second = StandIn.Trace();
             List<PaymentResultInfo> results = new List<PaymentResultInfo>();
 
-            OnlinePaymentManager.BarCodePay(a[0], a[1], a[2], first, "134567890123456789", "1000.00", r => results.Add(r), false, platform);
-            OnlinePaymentManager.BarCodePay(a[0], a[1], a[2], second, "134567890123456789", "1.00", r => results.Add(r), false, platform);
+            OnlinePaymentManager.BarCodePay(account[0], account[1], account[2], first, StandIn.WeChatCode, "1000.00", r => results.Add(r), false, platform);
+            OnlinePaymentManager.BarCodePay(account[0], account[1], account[2], second, StandIn.WeChatCode, "1.00", r => results.Add(r), false, platform);
             Thread.Sleep(5000);
-            PaymentResultInfo query = Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(a[0], a[1], a[2], second, "", r => done(r), false, platform), 30);
+            PaymentResultInfo query = Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(account[0], account[1], account[2], second, "", r => done(r), false, platform), 30);
 
             Assert.Equal(new[] { first }, results.ConvertAll(r => r.m_terminal_trace));
             Assert.False(query.m_isSuccess);
@@ -58,10 +58,10 @@ namespace BelleRa.Tests
         [Fact]
         public void ASecondQRCodePaymentGetsNoLinkWhileOneIsWaiting()
         {
-            string[] a = StandIn.Account(ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei);
+            string[] account = StandIn.Account(ZENRARENPaymentPlatformEnum.ZENRARENPay_SaoBei);
 
-            string first = OnlinePaymentManager.UserScanQRCodeToPay(a[0], a[1], a[2], StandIn.Trace(), "3.00", r => { });
-            string second = OnlinePaymentManager.UserScanQRCodeToPay(a[0], a[1], a[2], StandIn.Trace(), "4.00", r => { });
+            string first = OnlinePaymentManager.UserScanQRCodeToPay(account[0], account[1], account[2], StandIn.Trace(), "3.00", r => { });
+            string second = OnlinePaymentManager.UserScanQRCodeToPay(account[0], account[1], account[2], StandIn.Trace(), "4.00", r => { });
 
             Assert.True(OnlinePaymentManager.StopCurrentUserScanQRCodeToPay());
             Assert.NotEmpty(first);
@@ -72,17 +72,17 @@ namespace BelleRa.Tests
         public void ACallThatGetsNoReplyIsReportedAsUnknown()
         {
             ZENRARENPaymentPlatformEnum platform = ZENRARENPaymentPlatformEnum.ZENRARENPay_QinHuangDaoBank;
-            string[] a = StandIn.Account(platform);
-            PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), "134567890123456789", "2.00", account: a);
+            string[] account = StandIn.Account(platform);
+            PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), StandIn.WeChatCode, "2.00", account: account);
             StandIn.Account(ZENRARENPaymentPlatformEnum.ZENRARENPay_QianFang);
 
             PaymentResultInfo unpaid = null, unrefunded = null;
             MerchantsQueryResultInfo merchant = null;
             WhileTheGatewayIsDown("BelleRa.QinHuangDaoBankPayment.QinHuangDaoBankPayAPI", () =>
             {
-                unpaid = StandIn.BarCodePay(platform, StandIn.Trace(), "134567890123456789", "2.00", account: a);
+                unpaid = StandIn.BarCodePay(platform, StandIn.Trace(), StandIn.WeChatCode, "2.00", account: account);
                 string trace = StandIn.Trace();
-                unrefunded = Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayRefund(paid.m_pay_type, a[0], a[1], a[2], trace, "2.00", paid.m_out_trade_no,
+                unrefunded = Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayRefund(paid.m_pay_type, account[0], account[1], account[2], trace, "2.00", paid.m_out_trade_no,
                     r => done(r), platform, trace), 30);
             });
             WhileTheGatewayIsDown("BelleRa.QianFangPaymentAPI", () => merchant = Program.Wait<MerchantsQueryResultInfo>(done =>
@@ -116,14 +116,14 @@ namespace BelleRa.Tests
         [MemberData(nameof(StandIn.AllPlatforms), MemberType = typeof(StandIn))]
         public void AQueryIsNotRefusedWhileARefundRuns(ZENRARENPaymentPlatformEnum platform)
         {
-            string[] a = StandIn.Account(platform);
-            PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), "134567890123456789", "2.00", account: a);
+            string[] account = StandIn.Account(platform);
+            PaymentResultInfo paid = StandIn.BarCodePay(platform, StandIn.Trace(), StandIn.WeChatCode, "2.00", account: account);
             string refundTrace = StandIn.Trace();
 
             PaymentResultInfo refunded = Program.Wait<PaymentResultInfo>(refundDone =>
             {
-                OnlinePaymentManager.PayRefund(paid.m_pay_type, a[0], a[1], a[2], refundTrace, "2.00", paid.m_out_trade_no, r => refundDone(r), platform, refundTrace);
-                Assert.NotNull(Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(a[0], a[1], a[2], paid.m_terminal_trace, paid.m_out_trade_no,
+                OnlinePaymentManager.PayRefund(paid.m_pay_type, account[0], account[1], account[2], refundTrace, "2.00", paid.m_out_trade_no, r => refundDone(r), platform, refundTrace);
+                Assert.NotNull(Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(account[0], account[1], account[2], paid.m_terminal_trace, paid.m_out_trade_no,
                     r => done(r), false, platform), 10));
             }, 30);
 
@@ -147,7 +147,7 @@ namespace BelleRa.Tests
         [InlineData(ZENRARENPaymentPlatformEnum.ZENRARENPay_ZhangYin, "ZY1001", "wrong", "wrong signature")]
         public void AWrongKeyOrAnUnknownMerchantFails(ZENRARENPaymentPlatformEnum platform, string merchant, string token, string message)
         {
-            PaymentResultInfo result = StandIn.BarCodePay(platform, StandIn.Trace(), "134567890123456789", "1.00", account: new[] { merchant, "T01", token });
+            PaymentResultInfo result = StandIn.BarCodePay(platform, StandIn.Trace(), StandIn.WeChatCode, "1.00", account: new[] { merchant, "T01", token });
 
             Assert.False(result.m_isSuccess);
             Assert.Equal(ZENRARENPaymentErrorCode.ZENRARENPayErrorCode_Success, result.m_errorCode);
@@ -184,10 +184,10 @@ namespace BelleRa.Tests
         [MemberData(nameof(IncompleteCredentials))]
         public void AnIncompleteSetOfCredentialsKeepsTheEarlierOnes(ZENRARENPaymentPlatformEnum platform, System.Action setIncomplete)
         {
-            string[] a = StandIn.Account(platform);
+            string[] account = StandIn.Account(platform);
             setIncomplete();
 
-            Assert.True(StandIn.BarCodePay(platform, StandIn.Trace(), "134567890123456789", "1.00", account: a).m_isSuccess);
+            Assert.True(StandIn.BarCodePay(platform, StandIn.Trace(), StandIn.WeChatCode, "1.00", account: account).m_isSuccess);
         }
     }
 }

@@ -37,6 +37,9 @@ namespace BelleRa.Tests
 
     public static class StandIn
     {
+        /// <summary>A payment code that pays with WeChat.</summary>
+        public const string WeChatCode = "134567890123456789";
+
         private static readonly Dictionary<ZENRARENPaymentPlatformEnum, string[]> m_activated = new Dictionary<ZENRARENPaymentPlatformEnum, string[]>();
         private static long m_trace = DateTime.Now.Ticks;
 
@@ -69,8 +72,8 @@ namespace BelleRa.Tests
 
         public static PaymentResultInfo BarCodePay(ZENRARENPaymentPlatformEnum platform, string trace, string authNo, string amount, bool isAlone = true, string[] account = null)
         {
-            string[] a = account ?? Account(platform);
-            return Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.BarCodePay(a[0], a[1], a[2], trace, authNo, amount, r => done(r), isAlone, platform), 30);
+            string[] payingAccount = account ?? Account(platform);
+            return Program.Wait<PaymentResultInfo>(done => OnlinePaymentManager.BarCodePay(payingAccount[0], payingAccount[1], payingAccount[2], trace, authNo, amount, r => done(r), isAlone, platform), 30);
         }
     }
 }
