@@ -144,13 +144,13 @@ namespace BelleRa.Example
             string[] account = Prepare(platform, args.Length > 3 ? args[3] : null);
             if (account != null)
             {
-                string m = account[0], t = account[1], key = account[2];
-                PaymentResultInfo paid = Wait<PaymentResultInfo>(done => OnlinePaymentManager.BarCodePay(m, t, key, trace, authNo, amount, r => done(r), false, platform));
+                string merchantNo = account[0], terminalId = account[1], key = account[2];
+                PaymentResultInfo paid = Wait<PaymentResultInfo>(done => OnlinePaymentManager.BarCodePay(merchantNo, terminalId, key, trace, authNo, amount, r => done(r), false, platform));
                 Print("bar-code pay", paid);
-                Print("pay query", Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(m, t, key, trace, paid.m_out_trade_no, r => done(r), false, platform)));
-                Print("refund", Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayRefund(paid.m_pay_type, m, t, key, trace + "R1", amount,
+                Print("pay query", Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayQuery(merchantNo, terminalId, key, trace, paid.m_out_trade_no, r => done(r), false, platform)));
+                Print("refund", Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayRefund(paid.m_pay_type, merchantNo, terminalId, key, trace + "R1", amount,
                     paid.m_out_trade_no, r => done(r), platform, trace + "R1")));
-                Print("refund 0.01 more", Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayRefund(paid.m_pay_type, m, t, key, trace + "R2", "0.01",
+                Print("refund 0.01 more", Wait<PaymentResultInfo>(done => OnlinePaymentManager.PayRefund(paid.m_pay_type, merchantNo, terminalId, key, trace + "R2", "0.01",
                     paid.m_out_trade_no, r => done(r), platform, trace + "R2")));
 
                 if (platform == ZENRARENPaymentPlatformEnum.ZENRARENPay_QinHuangDaoBank)
@@ -161,7 +161,7 @@ namespace BelleRa.Example
                 {
                     PaymentResultInfo qrPaid = Wait<PaymentResultInfo>(done =>
                     {
-                        string link = OnlinePaymentManager.UserScanQRCodeToPay(m, t, key, trace + "Q1", amount, r => done(r), platform,
+                        string link = OnlinePaymentManager.UserScanQRCodeToPay(merchantNo, terminalId, key, trace + "Q1", amount, r => done(r), platform,
                             OnlinePaymentManager.getPayType(authNo), qr => Console.WriteLine("QR code: {0} -> {1}", qr.m_qrcode_url, Open(qr.m_qrcode_url)));
                         if (link != "")
                         {
@@ -169,7 +169,7 @@ namespace BelleRa.Example
                         }
                     });
                     Print("QR pay", qrPaid);
-                    OnlinePaymentManager.UserScanQRCodeToPay(m, t, key, trace + "Q2", amount, r => Print("QR pay after stop", r), platform);
+                    OnlinePaymentManager.UserScanQRCodeToPay(merchantNo, terminalId, key, trace + "Q2", amount, r => Print("QR pay after stop", r), platform);
                     Thread.Sleep(500);
                     Console.WriteLine("stop QR wait: {0}", OnlinePaymentManager.StopCurrentUserScanQRCodeToPay());
                 }
