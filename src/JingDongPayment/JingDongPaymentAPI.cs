@@ -296,12 +296,12 @@ namespace BelleRa.JingDongPayment
 
             Dictionary<string, string> dicParam = new Dictionary<string, string>();
 
-            decimal dcTotalFee = 0.0m;
+            decimal dcRefundFee = 0.0m;
             // Converts fen to yuan in the same way as in the pay methods, with the same
             // FormatException on non-numeric input.
             if (!string.IsNullOrEmpty(refund_fee) && decimal.Parse(refund_fee) != 0.0m)
             {
-                dcTotalFee = decimal.Parse(refund_fee) / 100;
+                dcRefundFee = decimal.Parse(refund_fee) / 100;
             }
 
             dicParam.Add("merchant_no", merchant_no);
@@ -310,7 +310,7 @@ namespace BelleRa.JingDongPayment
             // Without a format string the decimal keeps only the scale produced by the division.
             // For example, "150" becomes "1.5" and "100" becomes "1", unlike the "f2" form used
             // for payments.
-            dicParam.Add("refund_fee", dcTotalFee.ToString());
+            dicParam.Add("refund_fee", dcRefundFee.ToString());
             dicParam.Add("out_refund_trade_no", out_refund_trade_no);
 
 
